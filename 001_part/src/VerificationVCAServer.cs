@@ -1,0 +1,10 @@
+namespace 设备查找工具
+{
+    /// <summary>
+    /// VCAServer验证
+    /// </summary>
+    public class VerificationVCAServer
+    {
+      
+    }
+}
