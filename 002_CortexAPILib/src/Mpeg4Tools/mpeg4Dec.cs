@@ -82,6 +82,8 @@ namespace Mpeg4Tools
       public int width;
       public int height;
       public IntPtr handle;
+      public int fourcc; // xvid 1.3 reads these two as well
+      public int num_threads;
     }
     [StructLayout ( LayoutKind.Sequential, Pack = 8 )]private class xvid_image_t
     {
