@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Threading;
-using MbrCS;
 using LorbeDex;
 using CortexAPILib.CrtxApiTypes;
 
@@ -266,11 +265,11 @@ namespace CortexAPILib
             // Contains, not equality, so any status text that includes "Yes" counts as success.
             if (strStatus.Contains("Yes"))
             {
-                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.VIDEO_SOURCE_REQ_STATUS_SUCCESS;
+                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.SendSuccess;
             }
             else
             {
-                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.VIDEO_SOURCE_REQ_STATUS_FAIL;
+                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.SendFailed;
             }
             
         }

@@ -1,8 +1,6 @@
 using System;
 using System.Text;
-using KwikParser;
 using CortexAPILib;
-using VCADefs;
 
 
 using System.Net.Sockets;
@@ -16,11 +14,8 @@ using System.Windows.Forms;  // for: assemble data block
 using System.Drawing;  // for: Image
 using System.Drawing.Drawing2D;
 
-using FeedDescriptionLib;
 
-using LicensingLib;
 
-using ManagedCqBuffer;
 using System.Runtime.CompilerServices;
 
 namespace CortexAPILib
@@ -181,8 +176,8 @@ namespace CortexAPILib
                     //  disconnect from everything
                     if (mAudioSessDeviceID == info.ScannerID)
                     {
-                        audioMgr.Stop(LorbeDex.MU.enChannelType.SOURCE);
-                        audioMgr.Stop(LorbeDex.MU.enChannelType.SINK);
+                        audioMgr.Stop(LorbeDex.MU.enChannelType.Send);
+                        audioMgr.Stop(LorbeDex.MU.enChannelType.Receive);
                         mAudioSessDeviceID = -1;
                     }
                 }
@@ -332,7 +327,7 @@ namespace CortexAPILib
                 string myScannerIp = ipAddresses.Trim();
 
                 // Get the buffer size for the client
-                LorbeDex.MU.enVideoSize frameSize = LorbeDex.MU.enVideoSize.CIF;
+                LorbeDex.MU.enVideoSize frameSize = LorbeDex.MU.enVideoSize.Cif;
                 theNodes = doc.GetElementsByTagName("FrameSize");
                 if (theNodes.Count != 0)
                 {
@@ -372,7 +367,7 @@ namespace CortexAPILib
                 string myScannerIp = ipAddresses.Trim();
 
                 // Get the buffer size for the client
-                LorbeDex.MU.enVideoSize frameSize = LorbeDex.MU.enVideoSize.CIF;
+                LorbeDex.MU.enVideoSize frameSize = LorbeDex.MU.enVideoSize.Cif;
 
                 theNodes = doc.GetElementsByTagName("FrameSize");
                 if (theNodes.Count != 0)

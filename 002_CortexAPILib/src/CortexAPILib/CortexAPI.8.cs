@@ -157,7 +157,7 @@ namespace CortexAPILib
                     {
                         micChannels[i] = default(CrtxApiTypes.AudioChanDesc);
                         XmlNode node = elementsByTagName[i];
-                        micChannels[i].type = MU.enChannelType.Mic;
+                        micChannels[i].type = MU.enChannelType.microphone;
                         string tagValue = CrtxApiXml.GetTagValue(node, "AudioChannelNumber");
                         micChannels[i].audioChannelNumber = int.Parse(tagValue);
                         tagValue = CrtxApiXml.GetTagValue(node, "AudioChannelNickname");
@@ -176,7 +176,7 @@ namespace CortexAPILib
                     {
                         speakerChannels[j] = default(CrtxApiTypes.AudioChanDesc);
                         XmlNode node2 = elementsByTagName[j];
-                        speakerChannels[j].type = MU.enChannelType.Speaker;
+                        speakerChannels[j].type = MU.enChannelType.speaker;
                         string tagValue = CrtxApiXml.GetTagValue(node2, "AudioChannelNumber");
                         speakerChannels[j].audioChannelNumber = int.Parse(tagValue);
                         tagValue = CrtxApiXml.GetTagValue(node2, "AudioChannelNickname");

@@ -9,7 +9,6 @@ using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using Microsoft.Win32;
 
-using ManagedCQueue;
 using LorbeDex;
 
 

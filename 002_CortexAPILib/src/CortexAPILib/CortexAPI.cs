@@ -11,14 +11,10 @@ using System.Threading;
 using System.IO;
 using Microsoft.Win32;
 using LorbeDex;
-using LorbeDex.CrtxTypes;
-using LorbeDex.MU;
-using LorbeDex.HardwareXmlUtils;
-using LorbeDex.UIinterface;
+using static LorbeDex.MU;
 using EdgeDeviceConnection;
 using MessageQueue;
 using Newtonsoft.Json.Linq;
-using BaseTools.JsonBase;
 
 namespace CortexAPILib
 {
@@ -132,7 +128,7 @@ namespace CortexAPILib
             }
             mPrimThread = new CrtxApiPrimThread(mInMsqQ, mComm, this, sendStatusMessage);
             mEventsThread = new CrtxApiEventsThread(mEventsQ, mCrtxApiEvents, this);
-            if (mDeviceType == MU.enDeviceType.VIEWER || mDeviceType == MU.enDeviceType.VIEWERNORMAL)
+            if (mDeviceType == MU.enDeviceType.Viewer || mDeviceType == MU.enDeviceType.VIEWERNORMAL)
             {
                 if (iVideoThread == null)
                 {
@@ -396,7 +392,7 @@ namespace CortexAPILib
 
             }
             MvsIp.VideoServer.Initialize(m_RangeMemoryStart, m_RangeMemorySize);
-            if (mDeviceType == MU.enDeviceType.VIEWER || mDeviceType == MU.enDeviceType.AVCDOWNLOADER)
+            if (mDeviceType == MU.enDeviceType.Viewer || mDeviceType == MU.enDeviceType.SnapIn)
             {
                 if (mDeviceName.ToLower().IndexOf("metadata") >= 0)
                     return CortexApiStart(false);
@@ -431,7 +427,7 @@ namespace CortexAPILib
 
             }
             MvsIp.VideoServer.Initialize(m_RangeMemoryStart, m_RangeMemorySize);
-            if (mDeviceType == MU.enDeviceType.VIEWER || mDeviceType == MU.enDeviceType.AVCDOWNLOADER)
+            if (mDeviceType == MU.enDeviceType.Viewer || mDeviceType == MU.enDeviceType.SnapIn)
                 return CortexApiStart(false);
             else
                 return CortexApiStart(false);
@@ -455,7 +451,7 @@ namespace CortexAPILib
             else
             {
                 if ((startMvsIpServerThread) &&
-                    ((this.mDeviceType == MU.enDeviceType.AVCDOWNLOADER) || (this.mDeviceType == MU.enDeviceType.VIEWER)))
+                    ((this.mDeviceType == MU.enDeviceType.SnapIn) || (this.mDeviceType == MU.enDeviceType.Viewer)))
                 {
 
                     while (true)
@@ -472,7 +468,7 @@ namespace CortexAPILib
                         {
                             LorbeDex.MU.DebugOut("CortexApiStart exception on mutex", e);
                         }
-                        if (this.mDeviceType == MU.enDeviceType.AVCDOWNLOADER)
+                        if (this.mDeviceType == MU.enDeviceType.SnapIn)
                         {
                             LorbeDex.MU.OutputDebugString("Another instance of Cortex Viewer or Network Client is running on this Computer Snap IN can not start");
                             System.Diagnostics.Process proc = System.Diagnostics.Process.GetCurrentProcess();
@@ -484,7 +480,7 @@ namespace CortexAPILib
                 this.mEventsQ.Clear();
                 mPrimThread.Start();
                 this.mStarted = true;
-                if (this.mDeviceType == MU.enDeviceType.VIEWER || this.mDeviceType == MU.enDeviceType.VIEWERNORMAL)
+                if (this.mDeviceType == MU.enDeviceType.Viewer || this.mDeviceType == MU.enDeviceType.VIEWERNORMAL)
                 {
                     this.mVideoThread.Start();
                 }
@@ -496,7 +492,7 @@ namespace CortexAPILib
                     this.MvsIpServerThread.Start();
                 }
                 mEventsThread.Start();
-                if (this.mDeviceType == MU.enDeviceType.AVCDOWNLOADER)
+                if (this.mDeviceType == MU.enDeviceType.SnapIn)
                     StartAvcDownloader();
                 return rc;
             }
@@ -516,9 +512,9 @@ namespace CortexAPILib
                 return (int)CrtxTypes.enAccessStatus.NotActive;
             }
             if (this.audioMgr.mReceive)
-                this.audioMgr.Stop(MU.enChannelType.sendToSpeaker);
+                this.audioMgr.Stop(MU.enChannelType.Receive);
             else if (audioMgr.mSending)
-                this.audioMgr.Stop(MU.enChannelType.rcvFromMic);
+                this.audioMgr.Stop(MU.enChannelType.Send);
             CortexAPI.GotReset = true;
             this.StopAllVideo();
             LorbeDex.MU.OutputDebugString("CortexApiStop");

@@ -552,7 +552,7 @@ namespace CortexAPILib
 
 				// This marks the request as pending, but the reply check below does not read this
 				// flag.
-				mVideoSourceReqStatus = MU.enVideoSourceReqStatus.pending;
+				mVideoSourceReqStatus = MU.enVideoSourceReqStatus.Send;
                 // Wait a second. then poll for transaction done or error
 
                 if (timeOutMillionSecond == 0)
@@ -631,29 +631,29 @@ namespace CortexAPILib
 
                 // The status is set to pending only after the send succeeds. The loop then waits
                 // for it to move to completed or rejected.
-                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.pending;
+                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.Send;
                 // Wait a second. then poll for transaction done or error
                 for (int i = 0; i < timeOutMillionSecond / 100; ++i)
                 {
-                    if (mVideoSourceReqStatus != MU.enVideoSourceReqStatus.pending) break;
+                    if (mVideoSourceReqStatus != MU.enVideoSourceReqStatus.Send) break;
                     Thread.Sleep(100);
                 }
 
                 // Any status outside these three cases leaves iResult at 0.
                 switch (mVideoSourceReqStatus)
                 {
-                    case MU.enVideoSourceReqStatus.pending:
+                    case MU.enVideoSourceReqStatus.Send:
                         iResult = 10;
                         break;
-                    case MU.enVideoSourceReqStatus.completed:
+                    case MU.enVideoSourceReqStatus.SendSuccess:
                         iResult = 0;
                         break;
-                    case MU.enVideoSourceReqStatus.rejected:
+                    case MU.enVideoSourceReqStatus.SendFailed:
                         iResult = 16;
                         break;
                 }
                 // The status is reset to notset so the next request starts from a known state.
-                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.notset;
+                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.WaitCommand;
                 return iResult;
             }
             catch (Exception e)
@@ -711,28 +711,28 @@ namespace CortexAPILib
                     return iResult;
                 }
 
-                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.pending;
+                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.Send;
                 // Wait a second. then poll for transaction done or error
                 for (int i = 0; i < timeOutMillionSecond / 100; ++i)
                 {
-                    if (mVideoSourceReqStatus != MU.enVideoSourceReqStatus.pending) break;
+                    if (mVideoSourceReqStatus != MU.enVideoSourceReqStatus.Send) break;
                     Thread.Sleep(100);
                 }
 
 
                 switch (mVideoSourceReqStatus)
                 {
-                    case MU.enVideoSourceReqStatus.pending:
+                    case MU.enVideoSourceReqStatus.Send:
                         iResult = 10;
                         break;
-                    case MU.enVideoSourceReqStatus.completed:
+                    case MU.enVideoSourceReqStatus.SendSuccess:
                         iResult = 0;
                         break;
-                    case MU.enVideoSourceReqStatus.rejected:
+                    case MU.enVideoSourceReqStatus.SendFailed:
                         iResult = 16;
                         break;
                 }
-                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.notset;
+                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.WaitCommand;
                 return iResult;
             }
             catch (Exception e)
@@ -781,28 +781,28 @@ namespace CortexAPILib
                     return iResult;
                 }
 
-                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.pending;
+                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.Send;
                 // Wait a second. then poll for transaction done or error
                 for (int i = 0; i < timeOutMillionSecond / 100; ++i)
                 {
-                    if (mVideoSourceReqStatus != MU.enVideoSourceReqStatus.pending) break;
+                    if (mVideoSourceReqStatus != MU.enVideoSourceReqStatus.Send) break;
                     Thread.Sleep(100);
                 }
 
 
                 switch (mVideoSourceReqStatus)
                 {
-                    case MU.enVideoSourceReqStatus.pending:
+                    case MU.enVideoSourceReqStatus.Send:
                         iResult = 10;
                         break;
-                    case MU.enVideoSourceReqStatus.completed:
+                    case MU.enVideoSourceReqStatus.SendSuccess:
                         iResult = 0;
                         break;
-                    case MU.enVideoSourceReqStatus.rejected:
+                    case MU.enVideoSourceReqStatus.SendFailed:
                         iResult = 16;
                         break;
                 }
-                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.notset;
+                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.WaitCommand;
                 return iResult;
             }
             catch (Exception e)

@@ -27,7 +27,7 @@ namespace CortexAPILib
         {
             // Registers this client under the name "Rules Manager" with the rules-manager device
             // type; the null and true arguments are passed as they stand.
-            m_CortexAPI = new CortexAPI("Rules Manager", MU.enDeviceType.deviceRulesManager, null, true, iVideoThread, remoteIP, port);
+            m_CortexAPI = new CortexAPI("Rules Manager", MU.enDeviceType.RulesMgr, null, true, iVideoThread, remoteIP, port);
         }
 
         /// <summary>

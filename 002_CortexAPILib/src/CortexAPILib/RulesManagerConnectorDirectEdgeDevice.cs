@@ -151,7 +151,7 @@ namespace CortexAPILib
 					// A second connection carries a customer number already held at another slot.
 					// If the holder is still live, the newcomer is refused; otherwise the holder
 					// is torn down and the newcomer takes over.
-					if ((this.DevicesData[connection].State != CrtxApiTypes.DeviceState.NonRegistered) && ((DateTime.UtcNow - this.DevicesData[connection].lastTimeStamp) < this.m_TwentySeconds))
+					if ((this.DevicesData[connection].State != CrtxApiTypes.DeviceState.NotRegistered) && ((DateTime.UtcNow - this.DevicesData[connection].lastTimeStamp) < this.m_TwentySeconds))
 					{
 						this.m_Logger.PrintString(this, "duplicated customer number for " + str + " name " + str2);
 						NodeArrayUtilities.SendDisconnectMessage(this.m_Sender, connectionID, 2);
@@ -456,7 +456,7 @@ namespace CortexAPILib
 				// tag or -1 keeps REQUIRED.
 				if (presetId > -1)
 				{
-					category = MU.enMsfCategory.PRESET;
+					category = MU.enMsfCategory.SinglePreset;
 				}
 			}
 			elementsByTagName = document.GetElementsByTagName("MSFName");

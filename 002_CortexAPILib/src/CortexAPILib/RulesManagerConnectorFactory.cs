@@ -23,7 +23,7 @@ namespace CortexAPILib
                 if (iEdgeDeviceConfiguration.IsStandAloneDevice)
                 {
                     // Null queues mean this connection queues no incoming messages or events.
-                    ICommunicationProvider iCommunicationProvider = new Comm(s_DoNothingCrtxApiEvents, null, null, "Rules Manager", MU.enDeviceType.enEdgeDevice,
+                    ICommunicationProvider iCommunicationProvider = new Comm(s_DoNothingCrtxApiEvents, null, null, "Rules Manager", MU.enDeviceType.ENDEVICE_EDGE,
                         iEdgeDeviceConfiguration.IP, (int)iEdgeDeviceConfiguration.Port);
                     return new RulesManagerConnectorDirectEdgeDevice(iCommunicationProvider, s_IVideoThread);
                 }

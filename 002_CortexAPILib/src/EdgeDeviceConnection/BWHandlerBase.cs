@@ -378,7 +378,7 @@ namespace EdgeDeviceConnection {
           UpdateChanData(ref deviceData.audioSpeakerChanData,
                          el,
                          customerNumber,
-                         MU.enChannelType.Speaker.ToString());
+                         MU.enChannelType.speaker.ToString());
         }
       }
       if (deviceData.numberOfAudioMics > 0) {
@@ -388,7 +388,7 @@ namespace EdgeDeviceConnection {
           UpdateChanData(ref deviceData.audioMicChanData,
                          el,
                          customerNumber,
-                         MU.enChannelType.Mic.ToString());
+                         MU.enChannelType.microphone.ToString());
         }
       }
     }

@@ -184,7 +184,7 @@ namespace EdgeDeviceConnection
                     string msfNameWithEnc = xmlElementList[0].FirstChild.InnerText.Trim();
                     // MSFName arrives as a hex string and is decoded to the Unicode name before it
                     // is used as a cache key.
-                    msfName = MU.FromHexStr(msfNameWithEnc, MU.EncodingType.Unicode);
+                    msfName = MU.FromHexStr(msfNameWithEnc, MU.EncodingType.UNICODE);
 
                     xmlElementList = xmlDoc.GetElementsByTagName("MsfID");
                     string msfID = xmlElementList[0].InnerText;

@@ -44,7 +44,7 @@ namespace EdgeDeviceConnection
 
                 if (fCif)
                 {
-                    xmlBuilder.XML_LINE("FrameSize", MU.enVideoSize.CIF.ToString()); //CIF 	
+                    xmlBuilder.XML_LINE("FrameSize", MU.enVideoSize.Cif.ToString()); //CIF 	
                 }
                 else
                 {

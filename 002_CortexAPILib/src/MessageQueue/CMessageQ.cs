@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Collections;
 using System.Xml;
 
-using APITypes;
 using LorbeDex;
 using EvnoBex;
 using EdgeDeviceConnection;

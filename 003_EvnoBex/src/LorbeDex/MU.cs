@@ -21,7 +21,7 @@ using System.Collections.Generic;
 
 namespace LorbeDex
 {
-    public class MU
+    public partial class MU
     {
         #region Log4Net
         private static bool s_UseLog4Net;
@@ -1261,6 +1261,11 @@ namespace LorbeDex
             public byte K2_30_SecondPictureLength3;
             public byte K2_31_SecondPictureLength4;
 
+            /// <summary>
+            /// Start byte of a header followed by XML text only, as the other text senders pass 0.
+            /// </summary>
+            public const byte HDR_TEXT = 0;
+
             public override string ToString()
             {
                 return MU.ToStringUsingReflection(this);
@@ -1354,7 +1359,16 @@ namespace LorbeDex
             iSense = 9,
             Map = 10,
             VCAServer = 11,
-            OCScanner = 12
+            OCScanner = 12,
+            // Client kinds with no manager listening port of their own.
+            VIEWERNORMAL = 13,
+            ePC_UNDEFINED = 14,
+            MATE = 15,
+            CrossPoint = 16,
+            X2A = 17,
+            Cliant = 18,
+            AndroidMobile = 19,
+            ENDEVICE_EDGE = 20
         }
 
         // device type IDs for the ManagerDevice.dll messaging protocol
@@ -1367,8 +1381,18 @@ namespace LorbeDex
             RI_MVSIP_SENDER = 0x0030,//48
             RI_MVS = 0x0040,//64
             RI_VCASERVER = 0x0050,//80
-            RI_OCSCANNER = 0x0060 //96
-
+            RI_OCSCANNER = 0x0060, //96
+            // The identifiers a node is given from its type name (RulesManagerConnectorDirectEdgeDevice).
+            MateDefender = RI_BW,
+            Defender = RI_MATEOUTPUT,
+            MateV2Defender = RI_MATEVIEWR,
+            LinkagesManager = RI_MVSIP_SENDER,
+            VideoSourceionNVT = RI_MVS,
+            MU_DEVICE_TYPE_TEMPSENSE = 0x0070,
+            // These index ManagerDeviceTypeNames.
+            FULL = ISENSE_INDEX,
+            ADA = TRIGGER_INDEX,
+            CONTENT_WATCHER = MVS_IP_INDEX
         }
 
         public const int SCANNER_INDEX = 0;
@@ -3154,7 +3178,7 @@ namespace LorbeDex
         public static extern void OutputDebugString (string lpOutputString);
 
         [DllImport("user32.dll", CharSet=System.Runtime.InteropServices.CharSet.Auto)]
-        public static extern int FindWindow (string _ClassName, string _WindowName);
+        public static extern IntPtr FindWindow (string _ClassName, string _WindowName);
 
         [DllImport("user32.dll", CharSet=System.Runtime.InteropServices.CharSet.Auto)]
         public static extern int SendMessage (int _WindowHandler, int _WM_USER,
@@ -3239,7 +3263,10 @@ namespace LorbeDex
         public enum enChannelType
         {
             speaker=0,
-            microphone=1
+            microphone=1,
+            // Directions of an audio session, sent as its SessionType.
+            Send=2,
+            Receive=3
         }
 
         public enum LearningCodes
@@ -3271,10 +3298,13 @@ namespace LorbeDex
         public enum enMsfCategory
         {
             SinglePreset = 0,
-            MultiPreset = 1
+            MultiPreset = 1,
+            Other = 2,
+            REQUIRED = 3,
+            msfc_active = 4
         }
 
-        public enum enVideoSize {Cif = 0, fCif = 1, D1 = 2, HD = 3, FullHD = 4};
+        public enum enVideoSize {Cif = 0, fCif = 1, D1 = 2, HD = 3, FullHD = 4, CIV = 5};
 
         public delegate void MateDelegate(string MsgType, int lParam, int wParam, string sInfo);
 

@@ -111,6 +111,7 @@ namespace CortexAPILib.CrtxApiTypes
         FirstStatus = 2,
         SyncMsf = 3,
         Registered = 4,
+        NotRegistered = Inactive,
     }
 
     /// <summary>

@@ -206,7 +206,11 @@ namespace CortexAPILib.CrtxApiTypes
     Unknown = 5,
     Unauthorized = 6,
     PresetMismatch = 7,
-    DisMsf = 8
+    DisMsf = 8,
+    DELETED = 9,
+    Failover = 10,
+    NOT_INITIALIZED = 11,
+    feedStatusNotConnected = 12
   }
 
   public enum enMaxViewerOutputResolution

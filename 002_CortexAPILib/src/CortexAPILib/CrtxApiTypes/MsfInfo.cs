@@ -37,7 +37,7 @@ namespace CortexAPILib.CrtxApiTypes
             this.msfId = msfId;
             this.msfHexName = msfHexName;
             // The display name is decoded from the hex name as Unicode.
-            this.name = MU.FromHexStr(msfHexName, MU.EncodingType.Unicode); 
+            this.name = MU.FromHexStr(msfHexName, MU.EncodingType.UNICODE); 
 
 
 			//if no preset, put the "legacy" directory structure of feedNum\msfName, otherwiase,
@@ -77,7 +77,7 @@ namespace CortexAPILib.CrtxApiTypes
                 node = nodeMsf.SelectSingleNode("MSFName");
                 msf.msfHexName = node.InnerText;
 
-                msf.name = MU.FromHexStr(msf.msfHexName, MU.EncodingType.Unicode);
+                msf.name = MU.FromHexStr(msf.msfHexName, MU.EncodingType.UNICODE);
             }
             catch (Exception e)
             {
@@ -314,11 +314,11 @@ namespace CortexAPILib.CrtxApiTypes
 			{
 				if (presetNum > -1)
 				{
-					return MU.enMsfCategory.MULTI_PRESET;
+					return MU.enMsfCategory.MultiPreset;
 				}
 				else
 				{
-					return MU.enMsfCategory.PRESET;
+					return MU.enMsfCategory.SinglePreset;
 				}
 			}
 		}
@@ -332,11 +332,11 @@ namespace CortexAPILib.CrtxApiTypes
 			{
 				if (presetNum > -1)
 				{
-					return Enum.GetName(typeof(MU.enMsfCategory), MU.enMsfCategory.MULTI_PRESET);
+					return Enum.GetName(typeof(MU.enMsfCategory), MU.enMsfCategory.MultiPreset);
 				}
 				else
 				{
-					return Enum.GetName(typeof(MU.enMsfCategory), MU.enMsfCategory.PRESET);
+					return Enum.GetName(typeof(MU.enMsfCategory), MU.enMsfCategory.SinglePreset);
 				}
 			}
 		}
