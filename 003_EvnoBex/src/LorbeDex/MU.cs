@@ -1866,13 +1866,11 @@ namespace LorbeDex
                 if (tempCheck < number)
                 {
                     Directory.Delete(subdir, true);
+                    continue;
                 }
-                // After the deletion above, GetFiles on the removed folder throws
-                // DirectoryNotFoundException. The caller catches it, but the rest of this level is
-                // skipped.
-                string[] files = Directory.GetFiles(subdir);
-                // Only files directly in the folder are counted, so a folder holding just
-                // subfolders is deleted with all its contents.
+                // Files anywhere below the folder are counted, so a folder holding no file at all
+                // is deleted.
+                string[] files = Directory.GetFiles(subdir, "*", SearchOption.AllDirectories);
                 if (files.Length == 0)
                     Directory.Delete(subdir, true);
                 else if (tempCheck == number && including == true)
