@@ -253,8 +253,11 @@ public class EvnoBexTests : IDisposable
             Assert.Contains("with exception\n", stderr);
             // Logger writes only through log4net, which MU never loads.
             Assert.DoesNotContain("logger line", stderr);
+#if DEBUG
+            // DebugOut writes with Debug.WriteLine, which a Release build of MU leaves out.
             listener.Flush();
             Assert.Contains("debug out line", listener.Writer.ToString());
+#endif
         }
         finally { Trace.Listeners.Remove(listener); }
     }
