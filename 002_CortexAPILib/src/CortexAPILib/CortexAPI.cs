@@ -11,7 +11,6 @@ using System.Threading;
 using System.IO;
 using Microsoft.Win32;
 using LorbeDex;
-using static LorbeDex.MU;
 using EdgeDeviceConnection;
 using MessageQueue;
 using Newtonsoft.Json.Linq;

@@ -17,7 +17,7 @@ namespace CortexAPILib
 
         public string GetDeviceActivationString(int customerNumber, int feedNuber, int timeOutMillionSecond)
         {
-            return VideoSourceCommonFunction(customerNumber, "GetVideoSourceVideoWindowInfo", "" + feedNuber, timeOutMillionSecond);
+            return VideoSourceCommonFunction(customerNumber, "GetDeviceActivationString", "" + feedNuber, timeOutMillionSecond);
         }
 
 
