@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Net;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -11,7 +12,7 @@ class Program
 {
     static void Main()
     {
-        var answers = new System.Collections.Concurrent.BlockingCollection<string>();
+        var answers = new BlockingCollection<string>();
         var device = new UDPRadio.UDPRadio();
         device.UDPEvent += data => Console.WriteLine("device got: " + data);
         var tool = new UDPServer();
@@ -21,7 +22,7 @@ class Program
 
         Ask(tool, answers, tool.GetSearchString(tool.recvPort), "SearchResponse;");
         Ask(tool, answers, tool.GetNetwrokString(host), "NetworkResponse;");
-        Ask(tool, answers, tool.GetChangeNetworkString(host, "veth0", "10.9.0.2", "255.255.255.0", "10.9.0.254", "10.9.0.53"), "ChangeNetworkResponse;");
+        Ask(tool, answers, tool.GetChangeNetworkString(host, "veth0", "10.9.0.2", "255.255.255.0", "10.9.0.254", "10.9.0.60"), "ChangeNetworkResponse;");
         Ask(tool, answers, tool.GetNetwrokString(host), "NetworkResponse;");
 
         // Mono's shutdown here aborts while both listener threads block in ReceiveFrom: end at once.
@@ -32,7 +33,7 @@ class Program
     [DllImport("libc")]
     static extern void _exit(int status);
 
-    static void Ask(UDPServer tool, System.Collections.Concurrent.BlockingCollection<string> answers, string command, string answer)
+    static void Ask(UDPServer tool, BlockingCollection<string> answers, string command, string answer)
     {
         Console.WriteLine("> " + command);
         tool.sendUDP(command);
