@@ -59,7 +59,7 @@ namespace UDPRadio
                     if (unicast.Address.AddressFamily != AddressFamily.InterNetwork) continue;
                     writer.WriteStartElement("IP");
                     writer.WriteAttributeString("Address", unicast.Address.ToString());
-                    writer.WriteAttributeString("Mask", unicast.IPv4Mask == null ? "" : unicast.IPv4Mask.ToString());
+                    writer.WriteAttributeString("Mask", unicast.IPv4Mask.ToString());
                     writer.WriteEndElement();
                 }
                 foreach (GatewayIPAddressInformation gateway in properties.GatewayAddresses)
