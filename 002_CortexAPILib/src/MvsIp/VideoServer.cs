@@ -225,7 +225,7 @@ namespace MvsIp
                     }
                 }
                 else
-                    Thread.Sleep(500);
+                    try { Thread.Sleep(500); } catch (ThreadInterruptedException) { return; } // CrtxApiStop interrupts this thread to end it
 
             }
 
