@@ -1360,7 +1360,6 @@ namespace LorbeDex
             Map = 10,
             VCAServer = 11,
             OCScanner = 12,
-            // Client kinds with no manager listening port of their own.
             VIEWERNORMAL = 13,
             ePC_UNDEFINED = 14,
             MATE = 15,
