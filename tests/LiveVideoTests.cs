@@ -4,29 +4,111 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using CortexAPILib;
+using LorbeDex;
+using Microsoft.Win32;
 using Mpeg4Tools;
 using Xunit;
 
 // Part 002, issue 8: live video pushed by a device and over RTSP, MPEG-4 decoding, recording and
 // two-way audio, each through CortexAPI as a viewer uses it, with the stand-ins of stubs/.
+[Collection("MateRegistry")]
 public class LiveVideoTests : IDisposable
 {
-    const int Width = 320, Height = 240;
+    const int Width = 320, Height = 240, Scanner = 101, Feed = 1;
+    static readonly string bin = AppDomain.CurrentDomain.BaseDirectory;
     readonly string dir = Path.Combine(Path.GetTempPath(), "LiveVideoTests" + Guid.NewGuid().ToString("N"));
     readonly List<Process> processes = new List<Process>();
+    readonly object savedIP, savedPort;
+    CortexAPI viewer;
 
     public LiveVideoTests()
     {
         Directory.CreateDirectory(dir);
+        MU.GetValueFromMateRegistery(MU.REG_MANAGER_IP, out savedIP);
+        MU.GetValueFromMateRegistery(MU.REG_MANAGER_PORT, out savedPort);
     }
 
     public void Dispose()
     {
+        if (viewer != null)
+            viewer.CrtxApiStop();
         foreach (Process p in processes)
         {
             try { if (!p.HasExited) p.Kill(); p.WaitForExit(5000); } catch { }
         }
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(MU.GetMainPathKey()))
+        {
+            if (savedIP == null) key.DeleteValue(MU.REG_MANAGER_IP, false); else key.SetValue(MU.REG_MANAGER_IP, savedIP);
+            if (savedPort == null) key.DeleteValue(MU.REG_MANAGER_PORT, false); else key.SetValue(MU.REG_MANAGER_PORT, savedPort);
+        }
         try { Directory.Delete(dir, true); } catch { }
+    }
+
+    // The manager stand-in, with the scanner's first feed at the test's picture size (and, for
+    // RTSP, the stream's address), and a viewer logged in to it.
+    void StartViewer(string rtspUrl = null)
+    {
+        XElement state = XElement.Load(Path.Combine(bin, "CortexManager.xml"));
+        XElement feed = state.Descendants("Device").First(d => (int)d.Attribute("CustomerNumber") == Scanner)
+            .Elements("Feed").First(f => (int)f.Attribute("FeedNumber") == Feed);
+        feed.SetAttributeValue("VideoSizeX", Width);
+        feed.SetAttributeValue("VideoSizeY", Height);
+        if (rtspUrl != null)
+        {
+            feed.SetAttributeValue("RTSPSupported", 1);
+            feed.SetAttributeValue("FeedVideoURL", rtspUrl);
+        }
+        string data = Path.Combine(dir, "manager.xml");
+        state.Save(data);
+        // A free port: the viewer's is Manager_Port plus its device type.
+        System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Start("mono", "\"" + Path.Combine(bin, "CortexManager.exe") + "\" --port " + port + " --data \"" + data + "\"", "listening");
+
+        MU.SetValueInMateRegistery(MU.REG_MANAGER_IP, "127.0.0.1");
+        MU.SetValueInMateRegistery(MU.REG_MANAGER_PORT, port - (int)MU.enDeviceType.Viewer);
+        viewer = new CortexAPI("Viewer", MU.enDeviceType.Viewer);
+        ManualResetEvent connected = new ManualResetEvent(false);
+        viewer.Events.RegisterOnConnect(text => connected.Set(), true);
+        Assert.Equal(0, viewer.CortexApiStart());
+        Assert.True(connected.WaitOne(20000), "no login");
+    }
+
+    // Frames raised by OnFrameReady as RGB (BGR rows, as the decoder gives them).
+    BlockingFrames ReceiveRgb()
+    {
+        BlockingFrames frames = new BlockingFrames();
+        viewer.Events.RegisterOnFrameReadyRGB((channel, tracks, buff, header) => frames.Add(channel, buff, header), true);
+        return frames;
+    }
+
+    class BlockingFrames
+    {
+        readonly System.Collections.Concurrent.BlockingCollection<Tuple<int, byte[], ManagedFrameHeader>> queue = new System.Collections.Concurrent.BlockingCollection<Tuple<int, byte[], ManagedFrameHeader>>();
+
+        public void Add(int channel, byte[] buff, ManagedFrameHeader header)
+        {
+            queue.Add(Tuple.Create(channel, (byte[])buff.Clone(), new ManagedFrameHeader(header)));
+        }
+
+        public Tuple<int, byte[], ManagedFrameHeader> Next(int timeoutMs = 15000)
+        {
+            Tuple<int, byte[], ManagedFrameHeader> frame;
+            Assert.True(queue.TryTake(out frame, timeoutMs), "no frame came out of OnFrameReady");
+            return frame;
+        }
+    }
+
+    Process PushFrames(string format, string file, int frames, int intervalMs, int garbage = 0, int feed = Feed)
+    {
+        return Start("mono", "\"" + Path.Combine(bin, "VideoDevice.exe") + "\" video " + Scanner + " " + feed + " " + Width + " " + Height + " " + format +
+            " \"" + file + "\" " + frames + " " + intervalMs + " " + garbage, null);
     }
 
     // A picture of coloured blocks, as packed BGR rows (the decoder's output form).
@@ -64,21 +146,24 @@ public class LiveVideoTests : IDisposable
         return (double)sum / b.Length;
     }
 
-    Process Start(string file, string arguments)
+    // Starts a program; when ready is given, waits until a line of its output contains it.
+    Process Start(string file, string arguments, string ready)
     {
-        ProcessStartInfo info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+        ProcessStartInfo info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
         Process p = Process.Start(info);
         processes.Add(p);
-        p.OutputDataReceived += (s, e) => { };
+        ManualResetEvent seen = new ManualResetEvent(ready == null);
+        p.OutputDataReceived += (s, e) => { if (ready != null && e.Data != null && e.Data.Contains(ready)) seen.Set(); };
         p.ErrorDataReceived += (s, e) => { };
         p.BeginOutputReadLine();
         p.BeginErrorReadLine();
+        Assert.True(seen.WaitOne(20000), file + " " + arguments + " did not start");
         return p;
     }
 
     void Run(string file, string arguments)
     {
-        Process p = Start(file, arguments);
+        Process p = Start(file, arguments, null);
         Assert.True(p.WaitForExit(60000), file + " did not end");
         Assert.Equal(0, p.ExitCode);
     }
@@ -134,5 +219,25 @@ public class LiveVideoTests : IDisposable
         // After Dispose the handle is gone and decode does nothing.
         byte[] after = new byte[Width * Height * 3];
         Assert.Equal(-1, decoder.decode(frames[1], 0, Width, Height, ref after, 0));
+    }
+
+    [Fact]
+    public void FramesADevicePushesComeOutOfOnFrameReadyAsThePicture()
+    {
+        byte[] picture = MakePicture(Path.Combine(dir, "picture.png"));
+        string m4v = EncodeMpeg4(Path.Combine(dir, "picture.png"), 10);
+        StartViewer();
+        BlockingFrames frames = ReceiveRgb();
+
+        int channel;
+        Assert.Equal(0, viewer.StartLiveVideo(Scanner, Feed, out channel));
+        Assert.InRange(channel, 132, 199);
+        PushFrames("MP4", m4v, 10, 100);
+        Tuple<int, byte[], ManagedFrameHeader> frame = frames.Next();
+        Assert.Equal(channel, frame.Item1);
+        Assert.Equal(Width, frame.Item3.nWidth);
+        Assert.Equal(Height, frame.Item3.nHeight);
+        Assert.True(MeanDifference(frame.Item2, 0, picture) < 6, "the frame differs from the picture");
+        Assert.Equal(0, viewer.StopLiveVideo(Scanner, Feed));
     }
 }

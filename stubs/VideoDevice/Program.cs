@@ -7,8 +7,8 @@
 //          the named VideoFrameFormat, sent again and again.
 //   audio: connects to the viewer's AudioManager, sends a file's bytes to its microphone port (50152,
 //          played there) and writes what comes from its speaker port (50153, captured there) to a file.
-// usage: EdgeDevice video CUSTOMER FEED WIDTH HEIGHT MP4|JPEG|RGB|YUY2|YCBCR422 FILE FRAMES INTERVAL_MS [GARBAGE_BYTES]
-//        EdgeDevice audio SEND_FILE RECEIVED_FILE BYTES_PER_SECOND SECONDS
+// usage: VideoDevice video CUSTOMER FEED WIDTH HEIGHT MP4|JPEG|RGB|YUY2|YCBCR422 FILE FRAMES INTERVAL_MS [GARBAGE_BYTES]
+//        VideoDevice audio SEND_FILE RECEIVED_FILE BYTES_PER_SECOND SECONDS
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,7 +18,7 @@ using System.Text;
 using System.Threading;
 using LorbeDex;
 
-namespace EdgeDevice
+namespace VideoDevice
 {
     class Program
     {
@@ -38,8 +38,8 @@ namespace EdgeDevice
                 Audio(args[1], args[2], int.Parse(args[3]), int.Parse(args[4]));
                 return 0;
             }
-            Console.Error.WriteLine("usage: EdgeDevice video CUSTOMER FEED WIDTH HEIGHT MP4|JPEG|RGB|YUY2|YCBCR422 FILE FRAMES INTERVAL_MS [GARBAGE_BYTES]");
-            Console.Error.WriteLine("       EdgeDevice audio SEND_FILE RECEIVED_FILE BYTES_PER_SECOND SECONDS");
+            Console.Error.WriteLine("usage: VideoDevice video CUSTOMER FEED WIDTH HEIGHT MP4|JPEG|RGB|YUY2|YCBCR422 FILE FRAMES INTERVAL_MS [GARBAGE_BYTES]");
+            Console.Error.WriteLine("       VideoDevice audio SEND_FILE RECEIVED_FILE BYTES_PER_SECOND SECONDS");
             return 1;
         }
 
