@@ -6,6 +6,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using System.Xml.Linq;
 using CortexAPILib;
 using LorbeDex;
@@ -95,6 +96,12 @@ public class LiveVideoTests : IDisposable
         public void Add(int channel, byte[] buff, ManagedFrameHeader header)
         {
             queue.Add(Tuple.Create(channel, (byte[])buff.Clone(), new ManagedFrameHeader(header)));
+        }
+
+        public bool TryNext(int timeoutMs)
+        {
+            Tuple<int, byte[], ManagedFrameHeader> frame;
+            return queue.TryTake(out frame, timeoutMs);
         }
 
         public Tuple<int, byte[], ManagedFrameHeader> Next(int timeoutMs = 15000)
@@ -232,12 +239,39 @@ public class LiveVideoTests : IDisposable
         int channel;
         Assert.Equal(0, viewer.StartLiveVideo(Scanner, Feed, out channel));
         Assert.InRange(channel, 132, 199);
-        PushFrames("MP4", m4v, 10, 100);
+        PushFrames("MP4", m4v, 30, 100);
         Tuple<int, byte[], ManagedFrameHeader> frame = frames.Next();
         Assert.Equal(channel, frame.Item1);
         Assert.Equal(Width, frame.Item3.nWidth);
         Assert.Equal(Height, frame.Item3.nHeight);
         Assert.True(MeanDifference(frame.Item2, 0, picture) < 6, "the frame differs from the picture");
+
+        // The feed's settings reach the manager, which answers for the feed.
+        Assert.Equal(0, viewer.SetVideoOverlay(Scanner, Feed, true));
+        Assert.Equal(0, viewer.Set4VideoSize(Scanner, Feed, MU.enVideoSize.D1));
+        int dfr, maxDfr;
+        Assert.Equal(0, viewer.ChangeFrameRate(Scanner, Feed, false, out dfr, out maxDfr));
+        Assert.Equal(maxDfr - 1, dfr);
+
         Assert.Equal(0, viewer.StopLiveVideo(Scanner, Feed));
+        while (frames.TryNext(300)) { }
+        Assert.False(frames.TryNext(1000), "frames still come after StopLiveVideo");
+
+        // The other ways to ask for live video get a channel from the manager the same way.
+        Control control = new Control();
+        Func<int>[] starts =
+        {
+            () => viewer.StartLiveVideo(Scanner, Feed, out channel, MU.enVideoSize.Cif),
+            () => viewer.StartLiveVideo(Scanner, Feed, out channel, control),
+            () => viewer.StartLiveVideo(Scanner, Feed, out channel, MU.enVideoSize.Cif, control),
+            () => viewer.StartLiveVideoWithRecord(Scanner, Feed, out channel, MU.enVideoSize.Cif, control),
+        };
+        foreach (Func<int> start in starts)
+        {
+            channel = -1;
+            Assert.Equal(0, start());
+            Assert.InRange(channel, 132, 199);
+            Assert.Equal(0, viewer.StopLiveVideo(Scanner, Feed));
+        }
     }
 }
