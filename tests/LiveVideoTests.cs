@@ -12,6 +12,7 @@ using CortexAPILib;
 using LorbeDex;
 using Microsoft.Win32;
 using Mpeg4Tools;
+using MvsIp;
 using Xunit;
 
 // Part 002, issue 8: live video pushed by a device and over RTSP, MPEG-4 decoding, recording and
@@ -23,7 +24,7 @@ public class LiveVideoTests : IDisposable
     static readonly string bin = AppDomain.CurrentDomain.BaseDirectory;
     readonly string dir = Path.Combine(Path.GetTempPath(), "LiveVideoTests" + Guid.NewGuid().ToString("N"));
     readonly List<Process> processes = new List<Process>();
-    readonly object savedIP, savedPort;
+    readonly object savedIP, savedPort, savedLimit;
     CortexAPI viewer;
 
     public LiveVideoTests()
@@ -31,6 +32,10 @@ public class LiveVideoTests : IDisposable
         Directory.CreateDirectory(dir);
         MU.GetValueFromMateRegistery(MU.REG_MANAGER_IP, out savedIP);
         MU.GetValueFromMateRegistery(MU.REG_MANAGER_PORT, out savedPort);
+        MU.GetValueFromMateRegistery(MU.REG_VIDEO_RECORDING_LIMIT, out savedLimit);
+        // RecordingFeed reads its time limit (minutes) once, when first used: 0 ends a recording
+        // at its 1000th frame, where the limit is checked.
+        MU.SetValueInMateRegistery(MU.REG_VIDEO_RECORDING_LIMIT, 0);
     }
 
     public void Dispose()
@@ -45,6 +50,7 @@ public class LiveVideoTests : IDisposable
         {
             if (savedIP == null) key.DeleteValue(MU.REG_MANAGER_IP, false); else key.SetValue(MU.REG_MANAGER_IP, savedIP);
             if (savedPort == null) key.DeleteValue(MU.REG_MANAGER_PORT, false); else key.SetValue(MU.REG_MANAGER_PORT, savedPort);
+            if (savedLimit == null) key.DeleteValue(MU.REG_VIDEO_RECORDING_LIMIT, false); else key.SetValue(MU.REG_VIDEO_RECORDING_LIMIT, savedLimit);
         }
         try { Directory.Delete(dir, true); } catch { }
     }
@@ -273,5 +279,110 @@ public class LiveVideoTests : IDisposable
             Assert.InRange(channel, 132, 199);
             Assert.Equal(0, viewer.StopLiveVideo(Scanner, Feed));
         }
+    }
+
+    static IEnumerable<Control> AllControls(Control parent)
+    {
+        foreach (Control child in parent.Controls)
+        {
+            yield return child;
+            foreach (Control grandChild in AllControls(child))
+                yield return grandChild;
+        }
+    }
+
+    // The viewer's file dialog, answered as a user would: the name typed, Open pressed.
+    static void ChooseRecordingFile(string path)
+    {
+        DialogResult result = DialogResult.None;
+        Thread ui = new Thread(() =>
+        {
+            System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 300 };
+            answer.Tick += (s, e) =>
+            {
+                foreach (Form dialog in Application.OpenForms)
+                {
+                    List<Control> controls = AllControls(dialog).ToList();
+                    Control label = controls.FirstOrDefault(c => c is Label && c.Text.StartsWith("File name"));
+                    if (label == null)
+                        continue;
+                    answer.Stop();
+                    controls.OfType<ComboBox>().OrderBy(c => Math.Abs(c.Top - label.Top)).First().Text = path;
+                    controls.OfType<Button>().First(b => b.Text.Contains("Open")).PerformClick();
+                    return;
+                }
+            };
+            answer.Start();
+            result = RecordingFeed.Instance.FileDialog();
+        });
+        ui.SetApartmentState(ApartmentState.STA);
+        ui.Start();
+        Assert.True(ui.Join(20000), "the file dialog stayed open");
+        Assert.Equal(DialogResult.OK, result);
+    }
+
+    static void WaitUntilRecordingEnds(int timeoutMs)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (RecordingFeed.Instance.InProggress && watch.ElapsedMilliseconds < timeoutMs)
+            Thread.Sleep(100);
+        Assert.False(RecordingFeed.Instance.InProggress, "the recording did not end");
+        Thread.Sleep(300); // its writer closes the files as it ends
+    }
+
+    // The JPB file: its header (size, magic, height, width) and one record a frame, the first
+    // also written as the opening still; the .Raw stream: each frame as it came, with its trailer.
+    static void CheckRecording(string jpb, IList<byte[]> sent, int frameCount)
+    {
+        int trailer = System.Runtime.InteropServices.Marshal.SizeOf(typeof(ManagedFrameHeader));
+        using (BinaryReader reader = new BinaryReader(File.OpenRead(jpb)))
+        {
+            Assert.Equal(40, reader.ReadInt32());
+            Assert.Equal("JPB FILE Ver 1.2\0", System.Text.Encoding.ASCII.GetString(reader.ReadBytes(17)));
+            Assert.Equal(Height, reader.ReadInt32());
+            Assert.Equal(Width, reader.ReadInt32());
+            reader.ReadBytes(16);
+            for (int n = -1; n < frameCount; n++)
+            {
+                int length = sent[Math.Max(n, 0) % sent.Count].Length + trailer;
+                Assert.Equal(length + (n < 0 ? 126 : 46), reader.ReadInt32());
+                Assert.Equal(length, reader.ReadInt32());
+                reader.ReadBytes((n < 0 ? 126 : 46) - 8 + length);
+            }
+            Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position);
+        }
+        byte[] raw = File.ReadAllBytes(jpb + ".Raw");
+        int position = 0;
+        for (int n = 0; n < frameCount; n++)
+        {
+            byte[] frame = sent[n % sent.Count];
+            Assert.Equal(frame, raw.Skip(position).Take(frame.Length).ToArray());
+            position += frame.Length + trailer;
+        }
+        Assert.Equal(raw.Length, position);
+    }
+
+    [Fact]
+    public void RecordingTakesTheFramesOfTheFeedBetweenPrepareAndStop()
+    {
+        MakePicture(Path.Combine(dir, "picture.png"));
+        string m4v = EncodeMpeg4(Path.Combine(dir, "picture.png"), 10);
+        List<byte[]> sent = SplitFrames(File.ReadAllBytes(m4v));
+        StartViewer();
+        BlockingFrames frames = ReceiveRgb();
+        int channel;
+        Assert.Equal(0, viewer.StartLiveVideo(Scanner, Feed, out channel));
+
+        string file = Path.Combine(dir, "recording");
+        ChooseRecordingFile(file);
+        Assert.True(RecordingFeed.Instance.PrepareForRecording(Scanner, Feed));
+        Assert.False(RecordingFeed.Instance.PrepareForRecording(Scanner, Feed));
+        Assert.True(PushFrames("MP4", m4v, 10, 50).WaitForExit(20000));
+        frames.Next();
+        Thread.Sleep(500);
+        RecordingFeed.Instance.Stop();
+        WaitUntilRecordingEnds(5000);
+        // MPEG-4 frames make an .mm4 file.
+        CheckRecording(file + ".mm4", sent, 10);
     }
 }
