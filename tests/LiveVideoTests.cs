@@ -71,15 +71,15 @@ public class LiveVideoTests : IDisposable
         }
         string data = Path.Combine(dir, "manager.xml");
         state.Save(data);
-        // A free port: the viewer's is Manager_Port plus its device type.
+        // The viewer's port is Manager_Port plus its device type; the base is read once a process,
+        // so a free one is set only for the first reading.
         System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         probe.Start();
-        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        MU.SetValueInMateRegistery(MU.REG_MANAGER_PORT, ((System.Net.IPEndPoint)probe.LocalEndpoint).Port - (int)MU.enDeviceType.Viewer);
         probe.Stop();
-        Start("mono", "\"" + Path.Combine(bin, "CortexManager.exe") + "\" --port " + port + " --data \"" + data + "\"", "listening");
-
         MU.SetValueInMateRegistery(MU.REG_MANAGER_IP, "127.0.0.1");
-        MU.SetValueInMateRegistery(MU.REG_MANAGER_PORT, port - (int)MU.enDeviceType.Viewer);
+        Start("mono", "\"" + Path.Combine(bin, "CortexManager.exe") + "\" --port " + MU.GetDeviceTypePort(MU.enDeviceType.Viewer) + " --data \"" + data + "\"", "listening");
+
         viewer = new CortexAPI("Viewer", MU.enDeviceType.Viewer);
         ManualResetEvent connected = new ManualResetEvent(false);
         viewer.Events.RegisterOnConnect(text => connected.Set(), true);
@@ -95,13 +95,23 @@ public class LiveVideoTests : IDisposable
         return frames;
     }
 
+    BlockingFrames ReceiveJpeg()
+    {
+        BlockingFrames frames = new BlockingFrames();
+        viewer.Events.RegisterOnFrameReadyJpg((channel, tracks, buff, header) => frames.Add(channel, buff, header), true);
+        return frames;
+    }
+
     class BlockingFrames
     {
         readonly System.Collections.Concurrent.BlockingCollection<Tuple<int, byte[], ManagedFrameHeader>> queue = new System.Collections.Concurrent.BlockingCollection<Tuple<int, byte[], ManagedFrameHeader>>();
 
         public void Add(int channel, byte[] buff, ManagedFrameHeader header)
         {
-            queue.Add(Tuple.Create(channel, (byte[])buff.Clone(), new ManagedFrameHeader(header)));
+            // The viewer's frame buffer is large; its start holds the picture.
+            byte[] start = new byte[Math.Min(buff.Length, Width * Height * 3 + 4096)];
+            Array.Copy(buff, start, start.Length);
+            queue.Add(Tuple.Create(channel, start, new ManagedFrameHeader(header)));
         }
 
         public bool TryNext(int timeoutMs)
@@ -139,6 +149,12 @@ public class LiveVideoTests : IDisposable
             bmp.Save(pngPath, ImageFormat.Png);
             return Pixels(bmp);
         }
+    }
+
+    string MakePictureFile()
+    {
+        MakePicture(Path.Combine(dir, "picture.png"));
+        return "picture.png";
     }
 
     static byte[] Pixels(Bitmap bmp)
@@ -384,5 +400,90 @@ public class LiveVideoTests : IDisposable
         WaitUntilRecordingEnds(5000);
         // MPEG-4 frames make an .mm4 file.
         CheckRecording(file + ".mm4", sent, 10);
+    }
+
+    [Fact]
+    public void AfterBytesThatAreNoHeaderTheReceiverFindsTheNextMessage()
+    {
+        string jpeg = Path.Combine(dir, "picture.jpg");
+        using (Bitmap bmp = new Bitmap(Path.Combine(dir, MakePictureFile())))
+            bmp.Save(jpeg, ImageFormat.Jpeg);
+        StartViewer();
+        BlockingFrames frames = ReceiveJpeg();
+        int channel;
+        Assert.Equal(0, viewer.StartLiveVideo(Scanner, Feed, out channel));
+        // 40 bytes of no header before the first message: that message is lost, the next ones come.
+        PushFrames("JPEG", jpeg, 20, 100, 40);
+        byte[] sent = File.ReadAllBytes(jpeg);
+        Tuple<int, byte[], ManagedFrameHeader> frame = frames.Next();
+        Assert.Equal(sent, frame.Item2.Take(sent.Length).ToArray());
+        Assert.True(frame.Item3.FrameNumber > 0);
+    }
+
+    [Fact]
+    public void FramesThatAreNotMpeg4PassTheDecoderAndComeInTheRegisteredFormat()
+    {
+        byte[] picture = MakePicture(Path.Combine(dir, "picture.png"));
+        string raw = Path.Combine(dir, "picture.rgb");
+        File.WriteAllBytes(raw, picture);
+        StartViewer();
+        BlockingFrames frames = ReceiveJpeg();
+        int channel;
+        Assert.Equal(0, viewer.StartLiveVideo(Scanner, Feed, out channel));
+        PushFrames("RGB", raw, 20, 100);
+        // Raw frames for a JPEG listener are encoded to JPEG on the way.
+        Tuple<int, byte[], ManagedFrameHeader> frame = frames.Next();
+        Assert.Equal((int)MU.VideoFrameFormat.JPEG, frame.Item3.Format);
+        using (Bitmap bmp = new Bitmap(new MemoryStream(frame.Item2)))
+        {
+            Assert.Equal(Width, bmp.Width);
+            Assert.True(MeanDifference(Pixels(bmp), 0, picture) < 6, "the JPEG frame differs from the picture");
+        }
+    }
+
+    [Fact]
+    public void MpegFramesOfAFeedNumberOutOfRangeAreDroppedAndTheReceiverGoesOn()
+    {
+        MakePicture(Path.Combine(dir, "picture.png"));
+        string m4v = EncodeMpeg4(Path.Combine(dir, "picture.png"), 10);
+        StartViewer();
+        BlockingFrames frames = ReceiveRgb();
+        int channel;
+        Assert.Equal(0, viewer.StartLiveVideo(Scanner, Feed, out channel));
+        // Feed 70 is past the receiver's 64 feeds.
+        Assert.True(PushFrames("MP4", m4v, 10, 50, 0, 70).WaitForExit(20000));
+        Assert.False(frames.TryNext(1500), "a frame of feed 70 came out");
+        PushFrames("MP4", m4v, 10, 100);
+        Assert.Equal(channel, frames.Next().Item1);
+    }
+
+    [Fact]
+    public void RecordingEndsAfterThirtySecondsWithoutAFrameAndAtItsTimeLimit()
+    {
+        // Small frames of a format that is not MPEG-4, so that a thousand pass quickly.
+        string small = Path.Combine(dir, "small.rgb");
+        byte[][] sent = { Enumerable.Range(0, 64).Select(i => (byte)i).ToArray() };
+        File.WriteAllBytes(small, sent[0]);
+        StartViewer();
+        int channel;
+        Assert.Equal(0, viewer.StartLiveVideo(Scanner, Feed, out channel));
+
+        string gap = Path.Combine(dir, "gap");
+        ChooseRecordingFile(gap);
+        Assert.True(RecordingFeed.Instance.PrepareForRecording(Scanner, Feed));
+        Assert.True(PushFrames("RGB", small, 3, 50).WaitForExit(20000));
+        Thread.Sleep(25000);
+        Assert.True(RecordingFeed.Instance.InProggress);
+        WaitUntilRecordingEnds(10000);
+        // Frames that are not MPEG-4 make an .AVC file.
+        CheckRecording(gap + ".AVC", sent, 3);
+
+        // A limit of 0 minutes ends the recording where the limit is checked, at the 1000th frame.
+        string limit = Path.Combine(dir, "limit");
+        ChooseRecordingFile(limit);
+        Assert.True(RecordingFeed.Instance.PrepareForRecording(Scanner, Feed));
+        Assert.True(PushFrames("RGB", small, 1010, 0).WaitForExit(20000));
+        WaitUntilRecordingEnds(30000);
+        CheckRecording(limit + ".AVC", sent, 1000);
     }
 }
