@@ -486,4 +486,27 @@ public class LiveVideoTests : IDisposable
         WaitUntilRecordingEnds(30000);
         CheckRecording(limit + ".AVC", sent, 1000);
     }
+
+    [Fact]
+    public void FramesOfAnRtspCameraComeOutOfOnFrameReadyAsThePicture()
+    {
+        byte[] picture = MakePicture(Path.Combine(dir, "picture.png"));
+        string mp4 = Path.Combine(dir, "picture.mp4");
+        Run("ffmpeg", "-v error -y -loop 1 -i \"" + Path.Combine(dir, "picture.png") + "\" -t 20 -r 10 -c:v mpeg4 -q:v 2 -g 10 \"" + mp4 + "\"");
+        System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Start("/usr/bin/python3", "\"" + Path.Combine(bin, "rtsp_camera.py") + "\" \"" + mp4 + "\" " + port + " cam", "rtsp://");
+        // The manager tells the viewer that the feed is an RTSP stream, at the camera's address.
+        StartViewer("rtsp://127.0.0.1:" + port + "/cam");
+        BlockingFrames frames = ReceiveRgb();
+
+        int channel;
+        Assert.Equal(0, viewer.StartLiveVideo(Scanner, Feed, out channel));
+        Tuple<int, byte[], ManagedFrameHeader> frame = frames.Next();
+        Assert.Equal(channel, frame.Item1);
+        Assert.True(MeanDifference(frame.Item2, 0, picture) < 6, "the frame differs from the picture");
+        Assert.Equal(0, viewer.StopLiveVideo(Scanner, Feed));
+    }
 }
