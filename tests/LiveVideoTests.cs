@@ -57,11 +57,13 @@ public class LiveVideoTests : IDisposable
 
     // The manager stand-in, with the scanner's first feed at the test's picture size (and, for
     // RTSP, the stream's address), and a viewer logged in to it.
-    void StartViewer(string rtspUrl = null)
+    void StartViewer(string rtspUrl = null, Control owner = null, Action<XElement> device = null)
     {
         XElement state = XElement.Load(Path.Combine(bin, "CortexManager.xml"));
-        XElement feed = state.Descendants("Device").First(d => (int)d.Attribute("CustomerNumber") == Scanner)
-            .Elements("Feed").First(f => (int)f.Attribute("FeedNumber") == Feed);
+        XElement scanner = state.Descendants("Device").First(d => (int)d.Attribute("CustomerNumber") == Scanner);
+        if (device != null)
+            device(scanner);
+        XElement feed = scanner.Elements("Feed").First(f => (int)f.Attribute("FeedNumber") == Feed);
         feed.SetAttributeValue("VideoSizeX", Width);
         feed.SetAttributeValue("VideoSizeY", Height);
         if (rtspUrl != null)
@@ -80,7 +82,7 @@ public class LiveVideoTests : IDisposable
         MU.SetValueInMateRegistery(MU.REG_MANAGER_IP, "127.0.0.1");
         Start("mono", "\"" + Path.Combine(bin, "CortexManager.exe") + "\" --port " + MU.GetDeviceTypePort(MU.enDeviceType.Viewer) + " --data \"" + data + "\"", "listening");
 
-        viewer = new CortexAPI("Viewer", MU.enDeviceType.Viewer);
+        viewer = new CortexAPI("Viewer", MU.enDeviceType.Viewer, owner);
         ManualResetEvent connected = new ManualResetEvent(false);
         viewer.Events.RegisterOnConnect(text => connected.Set(), true);
         Assert.Equal(0, viewer.CortexApiStart());
@@ -508,5 +510,64 @@ public class LiveVideoTests : IDisposable
         Assert.Equal(channel, frame.Item1);
         Assert.True(MeanDifference(frame.Item2, 0, picture) < 6, "the frame differs from the picture");
         Assert.Equal(0, viewer.StopLiveVideo(Scanner, Feed));
+    }
+
+    static byte[] Sound(int seed, int length)
+    {
+        byte[] sound = new byte[length];
+        new Random(seed).NextBytes(sound);
+        return sound;
+    }
+
+    static bool Contains(byte[] haystack, byte[] needle)
+    {
+        for (int i = 0; i + needle.Length <= haystack.Length; i++)
+        {
+            int j = 0;
+            while (j < needle.Length && haystack[i + j] == needle[j])
+                j++;
+            if (j == needle.Length)
+                return true;
+        }
+        return false;
+    }
+
+    [Fact]
+    public void TwoWayAudioPlaysWhatTheDeviceSendsAndSendsWhatIsCaptured()
+    {
+        // 16-bit mono at 8000 samples a second: the device's part and the viewer's microphone.
+        byte[] fromDevice = Sound(1, 32000), captured = Sound(2, 64000);
+        string played = Path.Combine(dir, "played.pcm"), capture = Path.Combine(dir, "capture.pcm");
+        string sent = Path.Combine(dir, "sent.pcm"), received = Path.Combine(dir, "received.pcm");
+        File.WriteAllBytes(sent, fromDevice);
+        File.WriteAllBytes(capture, captured);
+        Environment.SetEnvironmentVariable("DIRECTSOUND_PLAY_FILE", played);
+        Environment.SetEnvironmentVariable("DIRECTSOUND_CAPTURE_FILE", capture);
+        // AudioManager listens at the address the viewer takes for its own before it connects.
+        string viewerAddress = System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName())[0].ToString();
+        StartViewer(null, new Control(), device =>
+        {
+            device.SetAttributeValue("IP", viewerAddress);
+            device.Add(new XElement("AudioChannel", new XAttribute("Type", "Mic"), new XAttribute("Number", 1), new XAttribute("Nickname", "Door"), new XAttribute("Status", "Active")),
+                new XElement("AudioChannel", new XAttribute("Type", "Speaker"), new XAttribute("Number", 1), new XAttribute("Nickname", "Hall"), new XAttribute("Status", "Idle")));
+        });
+
+        CortexAPILib.CrtxApiTypes.AudioChanDesc[] mics, speakers;
+        Assert.Equal(0, viewer.GetAudioChannels(Scanner, out mics, out speakers));
+        Assert.Equal("Door", mics.Single().nickname);
+        Assert.Equal(CortexAPILib.CrtxApiTypes.enFeedStatus.Idle, speakers.Single().status);
+
+        Assert.Equal(0, viewer.StartAudio(Scanner, 1, MU.enChannelType.Receive));
+        Assert.Equal(0, viewer.StartAudio(Scanner, 1, MU.enChannelType.Send));
+        Run("mono", "\"" + Path.Combine(bin, "VideoDevice.exe") + "\" audio " + viewerAddress + " \"" + sent + "\" \"" + received + "\" 16000 4");
+        Assert.Equal(0, viewer.StopAudio(Scanner, 1, MU.enChannelType.Receive));
+        Assert.Equal(0, viewer.StopAudio(Scanner, 1, MU.enChannelType.Send));
+
+        // The viewer played what the device sent, and the device got, in order, what the viewer's
+        // microphone took from the time it connected.
+        byte[] playedBytes = File.ReadAllBytes(played), receivedBytes = File.ReadAllBytes(received);
+        Assert.True(Contains(playedBytes, fromDevice.Take(16000).ToArray()), "the device's sound was not played");
+        Assert.True(receivedBytes.Length >= 32000, "the device got " + receivedBytes.Length + " bytes");
+        Assert.True(Contains(captured, receivedBytes.Take(32000).ToArray()), "the device did not get the captured sound");
     }
 }

@@ -5,10 +5,11 @@
 //          ManagedFrameHeader trailer. An MPEG-4 file (elementary stream, e.g. ffmpeg -f m4v) is sent
 //          one VOP a frame (the configuration goes with the first); any other file is one frame of
 //          the named VideoFrameFormat, sent again and again.
-//   audio: connects to the viewer's AudioManager, sends a file's bytes to its microphone port (50152,
-//          played there) and writes what comes from its speaker port (50153, captured there) to a file.
+//   audio: connects to the viewer's AudioManager at the address it listens on (the viewer's host
+//          address), sends a file's bytes to its microphone port (50152, played there) and writes what
+//          comes from its speaker port (50153, captured there) to a file.
 // usage: VideoDevice video CUSTOMER FEED WIDTH HEIGHT MP4|JPEG|RGB|YUY2|YCBCR422 FILE FRAMES INTERVAL_MS [GARBAGE_BYTES]
-//        VideoDevice audio SEND_FILE RECEIVED_FILE BYTES_PER_SECOND SECONDS
+//        VideoDevice audio VIEWER_ADDRESS SEND_FILE RECEIVED_FILE BYTES_PER_SECOND SECONDS
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,13 +34,13 @@ namespace VideoDevice
                     int.Parse(args[7]), int.Parse(args[8]), args.Length > 9 ? int.Parse(args[9]) : 0);
                 return 0;
             }
-            if (args.Length == 5 && args[0] == "audio")
+            if (args.Length == 6 && args[0] == "audio")
             {
-                Audio(args[1], args[2], int.Parse(args[3]), int.Parse(args[4]));
+                Audio(args[1], args[2], args[3], int.Parse(args[4]), int.Parse(args[5]));
                 return 0;
             }
             Console.Error.WriteLine("usage: VideoDevice video CUSTOMER FEED WIDTH HEIGHT MP4|JPEG|RGB|YUY2|YCBCR422 FILE FRAMES INTERVAL_MS [GARBAGE_BYTES]");
-            Console.Error.WriteLine("       VideoDevice audio SEND_FILE RECEIVED_FILE BYTES_PER_SECOND SECONDS");
+            Console.Error.WriteLine("       VideoDevice audio VIEWER_ADDRESS SEND_FILE RECEIVED_FILE BYTES_PER_SECOND SECONDS");
             return 1;
         }
 
@@ -126,12 +127,12 @@ namespace VideoDevice
             }
         }
 
-        static void Audio(string sendFile, string receivedFile, int bytesPerSecond, int seconds)
+        static void Audio(string viewer, string sendFile, string receivedFile, int bytesPerSecond, int seconds)
         {
             byte[] sound = File.ReadAllBytes(sendFile);
             DateTime end = DateTime.Now.AddSeconds(seconds);
-            using (TcpClient speaker = new TcpClient(Host, MU.AUDIO_SPEAKER_PORT))
-            using (TcpClient microphone = new TcpClient(Host, MU.AUDIO_MIC_PORT))
+            using (TcpClient speaker = new TcpClient(viewer, MU.AUDIO_SPEAKER_PORT))
+            using (TcpClient microphone = new TcpClient(viewer, MU.AUDIO_MIC_PORT))
             using (FileStream received = File.Create(receivedFile))
             {
                 Thread receiver = new Thread(() =>
