@@ -570,4 +570,56 @@ public class LiveVideoTests : IDisposable
         Assert.True(receivedBytes.Length >= 32000, "the device got " + receivedBytes.Length + " bytes");
         Assert.True(Contains(captured, receivedBytes.Take(32000).ToArray()), "the device did not get the captured sound");
     }
+
+    [Fact]
+    public void FramesADevicePushesAreDrawnIntoTheViewersControl()
+    {
+        byte[] picture = MakePicture(Path.Combine(dir, "picture.png"));
+        string m4v = EncodeMpeg4(Path.Combine(dir, "picture.png"), 10);
+        StartViewer();
+
+        Form form = null;
+        Control screen = null;
+        ManualResetEvent shown = new ManualResetEvent(false);
+        Thread ui = new Thread(() =>
+        {
+            form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), FormBorderStyle = FormBorderStyle.None, ClientSize = new Size(Width, Height) };
+            screen = new Control { Bounds = new Rectangle(0, 0, Width, Height) };
+            form.Controls.Add(screen);
+            form.Shown += (s, e) => shown.Set();
+            Application.Run(form);
+        });
+        ui.SetApartmentState(ApartmentState.STA);
+        ui.Start();
+        try
+        {
+            Assert.True(shown.WaitOne(20000), "the form did not show");
+            int channel;
+            Assert.Equal(0, viewer.StartLiveVideo(Scanner, Feed, out channel, screen));
+            PushFrames("MP4", m4v, 50, 100);
+            // What the screen shows where the control is.
+            double difference = double.MaxValue;
+            for (int tries = 0; tries < 40 && difference >= 8; tries++)
+            {
+                Thread.Sleep(250);
+                form.Invoke((Action)(() =>
+                {
+                    using (Bitmap shot = new Bitmap(Width, Height, PixelFormat.Format24bppRgb))
+                    {
+                        using (Graphics g = Graphics.FromImage(shot))
+                            g.CopyFromScreen(screen.PointToScreen(Point.Empty), Point.Empty, new Size(Width, Height));
+                        difference = MeanDifference(Pixels(shot), 0, picture);
+                    }
+                }));
+            }
+            Assert.True(difference < 8, "the control shows something else (mean difference " + difference + ")");
+            Assert.Equal(0, viewer.StopLiveVideo(Scanner, Feed));
+        }
+        finally
+        {
+            if (form != null)
+                form.Invoke((Action)form.Close);
+            ui.Join(5000);
+        }
+    }
 }

@@ -88,8 +88,9 @@ namespace CortexAPILib
                 if (rc == Definitions.ERROR_CODES.SYS_OK)
                 {
                     // The session is registered with the video thread only after the server has
-                    // accepted the start. channel then holds the accepting channel.
-                    mVideoThread.AddSession(null, customerNumber, feedNumber, channel, isWan);
+                    // accepted the start. channel then holds the accepting channel; frames go to
+                    // ctl when one is given.
+                    mVideoThread.AddSession(ctl, customerNumber, feedNumber, channel, isWan);
                     MU.OutputDebugString("CortexAPI - StartLiveVideo - scanner: " + customerNumber + " feed: " + feedNumber + " channel: " + channel);
                 }
                 else
