@@ -4,6 +4,7 @@
  * caller's callback, as FrameArrivalCallBackParam (MvsIp/IVideoReceiver.cs). MPEG-4 key frames get
  * the stream's configuration (VOS/VOL, from the SDP) in front when they do not carry it, so that a
  * decoder can start on them. */
+#include <pthread.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -21,10 +22,24 @@ typedef struct {
 
 typedef void (*FrameArrivedFunc)(FrameArrivalCallBackParam *frameParam);
 
-typedef struct {
+typedef struct RtspSession {
     volatile int stop;
     char codecName[64];
+    struct RtspSession *next;
 } RtspSession;
+
+/* The sessions of the Runs going on: Stop and GetCodecName may come with parameters whose Run has
+ * just ended, so they touch only a session still listed. */
+static RtspSession *sessions = NULL;
+static pthread_mutex_t sessionsLock = PTHREAD_MUTEX_INITIALIZER;
+
+static RtspSession *Listed(void *parameters)
+{
+    RtspSession *session = sessions;
+    while (session != NULL && session != parameters)
+        session = session->next;
+    return session;
+}
 
 static int Interrupted(void *opaque)
 {
@@ -64,6 +79,10 @@ void Run(const char *url, char *buffer, int bufferSize, void **params, FrameArri
     Report(buffer, bufferSize, "");
     format->interrupt_callback.callback = Interrupted;
     format->interrupt_callback.opaque = session;
+    pthread_mutex_lock(&sessionsLock);
+    session->next = sessions;
+    sessions = session;
+    pthread_mutex_unlock(&sessionsLock);
     *params = session;
 
     av_dict_set(&options, "rtsp_transport", "tcp", 0);
@@ -82,7 +101,9 @@ void Run(const char *url, char *buffer, int bufferSize, void **params, FrameArri
     }
     video = ret;
     AVCodecParameters *codec = format->streams[video]->codecpar;
+    pthread_mutex_lock(&sessionsLock);
     snprintf(session->codecName, sizeof(session->codecName), "%s", avcodec_get_name(codec->codec_id));
+    pthread_mutex_unlock(&sessionsLock);
 
     memset(&frameParam, 0, sizeof(frameParam));
     snprintf(frameParam.URL, sizeof(frameParam.URL), "%s", url);
@@ -113,6 +134,12 @@ void Run(const char *url, char *buffer, int bufferSize, void **params, FrameArri
 
 done:
     *params = NULL;
+    pthread_mutex_lock(&sessionsLock);
+    RtspSession **link = &sessions;
+    while (*link != session)
+        link = &(*link)->next;
+    *link = session->next;
+    pthread_mutex_unlock(&sessionsLock);
     av_packet_free(&packet);
     avformat_close_input(&format);
     free(frame);
@@ -122,16 +149,23 @@ done:
 /* Ends the Run that handed out parameters. */
 void Stop(void *parameters)
 {
-    if (parameters != NULL)
-        ((RtspSession *)parameters)->stop = 1;
+    pthread_mutex_lock(&sessionsLock);
+    RtspSession *session = Listed(parameters);
+    if (session != NULL)
+        session->stop = 1;
+    pthread_mutex_unlock(&sessionsLock);
 }
 
 /* Copies the stream's codec name (e.g. "mpeg4"); false until Run has found the video stream. */
 int GetCodecName(void *parameters, char *codecName, int bufferSize)
 {
-    RtspSession *session = parameters;
-    if (session == NULL || session->codecName[0] == '\0' || codecName == NULL || bufferSize <= 0)
-        return 0;
-    Report(codecName, bufferSize, session->codecName);
-    return 1;
+    int found = 0;
+    pthread_mutex_lock(&sessionsLock);
+    RtspSession *session = Listed(parameters);
+    if (session != NULL && session->codecName[0] != '\0' && codecName != NULL && bufferSize > 0) {
+        Report(codecName, bufferSize, session->codecName);
+        found = 1;
+    }
+    pthread_mutex_unlock(&sessionsLock);
+    return found;
 }
