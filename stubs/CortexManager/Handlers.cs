@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 
 namespace CortexManager
@@ -258,7 +259,8 @@ namespace CortexManager
 
         static XElement FeedTags(XElement feed, params object[] more)
         {
-            return Tags("Feed", feed, new XElement("DeviceName", (string)feed.Parent.Attribute("DeviceName")),
+            return Tags("Feed", feed, new XElement("CustomerNumber", (string)feed.Parent.Attribute("CustomerNumber")),
+                new XElement("DeviceName", (string)feed.Parent.Attribute("DeviceName")),
                 new XElement("DeviceType", (string)feed.Parent.Attribute("DeviceType")), more);
         }
 
@@ -334,10 +336,14 @@ namespace CortexManager
                 device.Add(feed);
             }
             feed.SetAttributeValue("FeedNickname", (string)request.Element("NickName"));
-            feed.SetAttributeValue("VideoSourceIP", (string)request.Element("IP"));
             feed.SetAttributeValue("SourceType", (string)request.Element("DeviceType"));
             feed.SetAttributeValue("FeedInitializeString", (string)request.Element("FeedInitializeString")
                 ?? string.Join("/", new[] { "Port", "UserName", "Channel", "VideoSize", "Scale" }.Select(t => (string)request.Element(t))));
+            // Without an IP the camera's address is the host of the last URL in the source string
+            // (RTSP, ONVIF), else the video source machine's own.
+            Match url = Regex.Matches((string)feed.Attribute("FeedInitializeString"), @"[a-z]+://(?:[^@/&]*@)?([^:/&]+)").Cast<Match>().LastOrDefault();
+            string ip = (string)request.Element("IP");
+            feed.SetAttributeValue("VideoSourceIP", !string.IsNullOrEmpty(ip) ? ip : url != null ? url.Groups[1].Value : (string)device.Attribute("IP"));
             feed.SetAttributeValue("FeedStatus", "Active");
             Log("video source " + (string)request.Element("DeviceType") + " started as feed " + feedNumber + " of " + (string)device.Attribute("CustomerNumber"));
             SendAckEvent(session, request, "CommonVideoSourceACK", new XElement("CommonVideoSourceACK", "Feed " + feedNumber + " started: " + (string)feed.Attribute("FeedNickname")));

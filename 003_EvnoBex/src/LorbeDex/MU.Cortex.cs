@@ -14,13 +14,13 @@ namespace LorbeDex
         /// </summary>
         public enum CortexMessageType
         {
-            SETUP = MSG_STATUS,
+            SETUP = MSG_UNIT_SETUP,
             ALARM = MSG_ALARM,
             IO = MSG_IO_EVENT,
             FEED_ADDREMOVED = MSG_FEED_ADD_REMOVE,
             SEND_LIVE_VIDEO = MSG_LIVE_VIDEO_REQ,
             LOGIN_NACK = MSG_MANAGER_DISCONNECT,
-            LOGIN_ACK = MSG_MANAGER_CONNECT,
+            LOGIN_ACK = MSG_STATUS,
             QUERY_SCANNERS_LIST = MSG_GET_SCANNERS_LIST,
             REQ_LIVE_VIDEO = MSG_PREPARE_FOR_VIDEO,
             STOP_SENDING_VIDEO = MSG_STOP_SENDING_VIDEO,
