@@ -622,6 +622,7 @@ namespace CortexAPILib
 
                 byte[] baResp = null;
 
+                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.Send;
                 int iResult = HandleCall(iSessionId, strRequest, null, out strResp, out baResp);
 
                 if (iResult != 0)
@@ -629,9 +630,8 @@ namespace CortexAPILib
                     return iResult;
                 }
 
-                // The status is set to pending only after the send succeeds. The loop then waits
-                // for it to move to completed or rejected.
-                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.Send;
+                // The loop waits for the status, pending since before the send, to move to
+                // completed or rejected.
                 // Wait a second. then poll for transaction done or error
                 for (int i = 0; i < timeOutMillionSecond / 100; ++i)
                 {
@@ -704,6 +704,7 @@ namespace CortexAPILib
 
                 byte[] baResp = null;
 
+                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.Send;
                 int iResult = HandleCall(iSessionId, strRequest, null, out strResp, out baResp);
 
                 if (iResult != 0)
@@ -711,7 +712,6 @@ namespace CortexAPILib
                     return iResult;
                 }
 
-                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.Send;
                 // Wait a second. then poll for transaction done or error
                 for (int i = 0; i < timeOutMillionSecond / 100; ++i)
                 {
@@ -774,6 +774,7 @@ namespace CortexAPILib
 
                 byte[] baResp = null;
 
+                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.Send;
                 int iResult = HandleCall(iSessionId, strRequest, null, out strResp, out baResp);
 
                 if (iResult != 0)
@@ -781,7 +782,6 @@ namespace CortexAPILib
                     return iResult;
                 }
 
-                mVideoSourceReqStatus = MU.enVideoSourceReqStatus.Send;
                 // Wait a second. then poll for transaction done or error
                 for (int i = 0; i < timeOutMillionSecond / 100; ++i)
                 {
