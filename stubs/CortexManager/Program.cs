@@ -193,10 +193,13 @@ namespace CortexManager
                 new Thread(() => Accept(listener)) { IsBackground = true }.Start();
             }
 
-            // Commands from standard input; the manager ends at "quit" or at the end of its input.
+            // Commands from standard input; the manager ends at "quit" (or when killed). At the end
+            // of its input (started in the background) it goes on serving.
             string line;
-            while ((line = Console.ReadLine()) != null)
+            while (true)
             {
+                if ((line = Console.ReadLine()) == null)
+                    Thread.Sleep(Timeout.Infinite);
                 string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0)
                     continue;
