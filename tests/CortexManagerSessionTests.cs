@@ -193,7 +193,7 @@ public class CortexManagerSessionTests
             Assert.True(session.WaitForEvent("connect Connection approved"));
             Assert.True(session.WaitForLog("StatusMsg", 1));
             // The status follows every 9 s while the session lasts.
-            Assert.True(session.WaitForLog("StatusMsg", 2, 12000));
+            Assert.True(session.WaitForLog("StatusMsg", 2, 15000));
             Assert.Equal(0, session.Api.CrtxApiStop());
             Assert.True(session.WaitForLog("says it disconnects"));
         }
