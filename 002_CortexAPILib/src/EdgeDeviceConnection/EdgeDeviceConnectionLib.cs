@@ -135,7 +135,7 @@ namespace EdgeDeviceConnection
                 // The tag-name prefix depends on the document layout. With a DeviceVersion element
                 // the tags are unprefixed; without one the same values sit under "Device"-prefixed
                 // names, for example "DeviceUseSNTP" instead of "UseSNTP".
-                if (MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, "DeviceVersion") != null)
+                if (MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, "DeviceVersion") != string.Empty)
                 {
                     prefix = string.Empty;
                 }
@@ -241,7 +241,7 @@ namespace EdgeDeviceConnection
             {
                 // Same prefix rule as the 4.2 loader, computed again here because it is not shared
                 // between levels.
-                if (MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, "DeviceVersion") != null)
+                if (MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, "DeviceVersion") != string.Empty)
                 {
                     prefix = string.Empty;
                 }
@@ -366,7 +366,7 @@ namespace EdgeDeviceConnection
 
             try
             {
-                if (MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, "DeviceVersion") != null)
+                if (MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, "DeviceVersion") != string.Empty)
                 {
                     prefix = string.Empty;
                 }

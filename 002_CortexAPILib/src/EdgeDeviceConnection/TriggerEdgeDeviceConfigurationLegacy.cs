@@ -136,7 +136,7 @@ namespace EdgeDeviceConnection
             // A DeviceVersion tag means the field tags have no prefix. Without it, every field tag
             // carries a "Device" prefix, as in "DeviceIP" or "DeviceType". LoadFromXml makes the
             // same choice, so both must stay in step.
-            if (MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, "DeviceVersion") != null)
+            if (MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, "DeviceVersion") != string.Empty)
             {
                 inFaceType = string.Empty;
             }
@@ -221,7 +221,7 @@ namespace EdgeDeviceConnection
                 // Clearing first means a key whose tag is gone in the new document does not keep a
                 // value from an earlier load.
                 m_ConfigurationAttributes.Clear();
-                if (MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, "DeviceVersion") != null)
+                if (MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, "DeviceVersion") != string.Empty)
                 {
                     inFaceType = string.Empty;
                 }
