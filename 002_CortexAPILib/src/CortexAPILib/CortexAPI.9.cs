@@ -212,14 +212,67 @@ namespace CortexAPILib
 
     #region 其它类
     /// <summary>
-    /// CortexAPIImpl
+    /// CortexAPIImpl: the COM entry class. It hands each ICortexAPI call on to the viewer
+    /// CortexAPI it owns. The list calls put one GCHandle of a description (ScannerDesc or FeedDesc)
+    /// into each entry of the caller's pointer array, at most arrMaxSize of them; the caller reads
+    /// each with GCHandle.FromIntPtr(p).Target and frees it.
     /// </summary>
     [ComVisibleAttribute(true), GuidAttribute("DB3F4CAF-2ED8-43FE-8FA8-826A95B82763"), ProgIdAttribute("CortexAPILib.CortexAPIImpl")]
-    public class CortexAPIImpl
+    public class CortexAPIImpl : ICortexAPI
     {
+        private CortexAPI mCortexAPI;
+
         public CortexAPIImpl()
         {
+            mCortexAPI = new CortexAPI("CortexAPIImpl", MU.enDeviceType.Viewer);
+        }
 
+        public int CortexApiStart()
+        {
+            return mCortexAPI.CortexApiStart();
+        }
+
+        public int GetScannersList(IntPtr[] scannersList, short arrMaxSize, ref short arrActualSize)
+        {
+            CrtxApiTypes.ScannerDesc[] scanners;
+            int rc = mCortexAPI.GetScannersList(out scanners);
+            return rc != 0 ? rc : ToPointerArray(scanners, scannersList, arrMaxSize, ref arrActualSize);
+        }
+
+        public int StartLiveVideo(int scannerID, int feedNumber, ref int channel)
+        {
+            return mCortexAPI.StartLiveVideo(scannerID, feedNumber, out channel);
+        }
+
+        public int GetFeedsList(int customerNumber, IntPtr[] feedsListPtr, short arrMaxSize, ref short arrActualSize)
+        {
+            CrtxApiTypes.FeedDesc[] feeds;
+            int rc = mCortexAPI.GetFeedsList(customerNumber, out feeds);
+            return rc != 0 ? rc : ToPointerArray(feeds, feedsListPtr, arrMaxSize, ref arrActualSize);
+        }
+
+        public int StopLiveVideo(int customerNumber, int feedNumber)
+        {
+            return mCortexAPI.StopLiveVideo(customerNumber, feedNumber);
+        }
+
+        public int CortexApiStop()
+        {
+            return mCortexAPI.CrtxApiStop();
+        }
+
+        /// <summary>
+        /// arrActualSize gives the number of entries filled. A list longer than arrMaxSize fills
+        /// arrMaxSize entries and gives API_ERR_PARTIAL_SUCCESS.
+        /// </summary>
+        private static int ToPointerArray<T>(T[] list, IntPtr[] pointers, short arrMaxSize, ref short arrActualSize)
+        {
+            arrActualSize = (short)Math.Min(list.Length, arrMaxSize);
+            for (int i = 0; i < arrActualSize; i++)
+            {
+                pointers[i] = GCHandle.ToIntPtr(GCHandle.Alloc(list[i]));
+            }
+            return (list.Length > arrMaxSize) ? MU.API_ERR_PARTIAL_SUCCESS : MU.API_ERR_SUCCESS;
         }
     }
     #endregion
