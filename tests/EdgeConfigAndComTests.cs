@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Serialization;
 using CortexAPILib;
+using CortexAPILib.CrtxApiTypes;
 using EdgeDeviceConnection;
 using MSG_Model;
 using Xunit;
@@ -119,5 +120,62 @@ public class EdgeConfigAndComTests
         var again = (VideoManagement)serializer.Deserialize(new StringReader(text.ToString()));
         Assert.Equal("2020-01-01 10:00:00", again.CameraInfo[0].RecordStartTime);
         Assert.Equal("2", again.FeedNumber);
+    }
+}
+
+/// <summary>
+/// The COM entry class as a .NET caller makes it (by its ProgId's type name) against the manager
+/// stand-in.
+/// </summary>
+[Collection("MateRegistry")]
+public class CortexAPIImplTests
+{
+    static T Take<T>(IntPtr pointer)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(pointer);
+        T desc = (T)handle.Target;
+        handle.Free();
+        return desc;
+    }
+
+    [Fact]
+    public void ComCallerGetsTheManagersScannersAndFeeds_ATooSmallArrayGetsWhatFits()
+    {
+        using (var manager = new CortexManagerProcess())
+        {
+            var api = (ICortexAPI)Activator.CreateInstance(Type.GetType("CortexAPILib.CortexAPIImpl, CortexAPILib", true));
+            Assert.Equal(0, api.CortexApiStart());
+            try
+            {
+                Assert.True(manager.WaitForLog(" is customer "));
+                var scanners = new IntPtr[5];
+                short count = 0;
+                Assert.Equal(0, api.GetScannersList(scanners, 5, ref count));
+                Assert.Equal(new[] { "101 Gate scanner", "201 Video source" },
+                    scanners.Take(count).Select(p => Take<ScannerDesc>(p)).Select(d => d.ScannerID + " " + d.ScannerName));
+
+                var feeds = new IntPtr[5];
+                Assert.Equal(0, api.GetFeedsList(101, feeds, 5, ref count));
+                Assert.Equal(new[] { "1 Main gate", "2 Car park" },
+                    feeds.Take(count).Select(p => Take<FeedDesc>(p)).Select(d => d.ScannerFeedNumber + " " + d.NickName));
+
+                // Too small for the list: what fits, and partial success.
+                var one = new IntPtr[1];
+                Assert.Equal(LorbeDex.MU.API_ERR_PARTIAL_SUCCESS, api.GetFeedsList(101, one, 1, ref count));
+                Assert.Equal(1, count);
+                Assert.Equal("Main gate", Take<FeedDesc>(one[0]).NickName);
+
+                // Live video is handed on to the manager.
+                int channel = 0;
+                api.StartLiveVideo(101, 2, ref channel);
+                Assert.True(manager.WaitForLog("StartLiveVideoMsg"));
+                api.StopLiveVideo(101, 2);
+                Assert.True(manager.WaitForLog("StopLiveVideoMsg"));
+            }
+            finally
+            {
+                Assert.Equal(0, api.CortexApiStop());
+            }
+        }
     }
 }
