@@ -10,6 +10,7 @@ using EdgeDeviceConnection;
 using MSG_Model;
 using Xunit;
 
+[Collection("MateRegistry")]
 public class EdgeConfigAndComTests
 {
     // A device's configuration document. Newer devices send a DeviceVersion tag and plain field

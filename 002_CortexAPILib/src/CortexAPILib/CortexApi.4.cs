@@ -631,7 +631,7 @@ namespace CortexAPILib
                 }
 
                 // The loop waits for the status, pending since before the send, to move to
-                // completed or rejected.
+                // SendSuccess or SendFailed.
                 // Wait a second. then poll for transaction done or error
                 for (int i = 0; i < timeOutMillionSecond / 100; ++i)
                 {
@@ -652,7 +652,7 @@ namespace CortexAPILib
                         iResult = 16;
                         break;
                 }
-                // The status is reset to notset so the next request starts from a known state.
+                // The status is reset to WaitCommand so the next request starts from a known state.
                 mVideoSourceReqStatus = MU.enVideoSourceReqStatus.WaitCommand;
                 return iResult;
             }
