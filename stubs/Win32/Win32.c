@@ -1,12 +1,21 @@
 /* Stand-in for the kernel32 functions that LorbeDex.MU declares, for running under Mono on Linux
  * (mapped by 003_EvnoBex/EvnoBex.dll.config). OutputDebugString writes the text to standard error;
  * GetPrivateProfileString and GetPrivateProfileInt read an INI file; LocalAlloc and LocalFree take
- * and give back memory. Mono passes the CharSet.Auto strings as UTF-8 here. */
+ * and give back memory. Mono passes the CharSet.Auto strings as UTF-8 here.
+ * The user32 functions (FindWindow, SendMessage, mapped by the same file) reach a window of another
+ * program on this machine: such a program listens on a unix socket named after its window title in
+ * /tmp/win32-windows-<uid>/ (stubs/AVCDownloader does). FindWindow gives a handle to a title whose
+ * socket answers; SendMessage with WM_COPYDATA writes dwData (8 bytes), cbData (4 bytes) and the
+ * data to that socket and returns the one byte the window answers. */
 #include <ctype.h>
+#include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
+#include <sys/socket.h>
+#include <sys/un.h>
+#include <unistd.h>
 
 #define LMEM_ZEROINIT 0x40
 
@@ -106,4 +115,72 @@ void *LocalFree(void *p)
 {
     free(p);
     return NULL;
+}
+
+#define WM_COPYDATA 0x004A
+#define MAX_WINDOWS 64
+
+typedef struct
+{
+    intptr_t dwData;
+    int cbData;
+    void *lpData;
+} COPYDATASTRUCT;
+
+static char windowTitles[MAX_WINDOWS][100];
+static int windowCount;
+
+/* Connects to the socket of the window with this title; returns the socket or -1. */
+static int ConnectWindow(const char *title)
+{
+    struct sockaddr_un address;
+    int sock = socket(AF_UNIX, SOCK_STREAM, 0);
+    if (sock < 0)
+        return -1;
+    memset(&address, 0, sizeof address);
+    address.sun_family = AF_UNIX;
+    snprintf(address.sun_path, sizeof address.sun_path, "/tmp/win32-windows-%u/%s", (unsigned)getuid(), title);
+    if (connect(sock, (struct sockaddr *)&address, sizeof address) != 0)
+    {
+        close(sock);
+        return -1;
+    }
+    return sock;
+}
+
+/* The handle is the title's place in windowTitles plus one; 0 when no such window answers. */
+intptr_t FindWindow(const char *className, const char *windowName)
+{
+    int i, sock;
+    (void)className;
+    if (!windowName || strlen(windowName) >= sizeof windowTitles[0] || (sock = ConnectWindow(windowName)) < 0)
+        return 0;
+    close(sock);
+    for (i = 0; i < windowCount; i++)
+        if (strcmp(windowTitles[i], windowName) == 0)
+            return i + 1;
+    if (windowCount == MAX_WINDOWS)
+        return 0;
+    strcpy(windowTitles[windowCount], windowName);
+    return ++windowCount;
+}
+
+intptr_t SendMessage(intptr_t hWnd, int msg, intptr_t wParam, void *lParam)
+{
+    const COPYDATASTRUCT *data = lParam;
+    char answer = 0;
+    int64_t dwData;
+    int32_t cbData;
+    int sock;
+    (void)wParam;
+    if (msg != WM_COPYDATA || !data || hWnd < 1 || hWnd > windowCount || (sock = ConnectWindow(windowTitles[hWnd - 1])) < 0)
+        return 0;
+    dwData = data->dwData;
+    cbData = data->cbData;
+    if (write(sock, &dwData, sizeof dwData) == sizeof dwData && write(sock, &cbData, sizeof cbData) == sizeof cbData &&
+        write(sock, data->lpData, cbData) == cbData)
+        if (read(sock, &answer, 1) != 1)
+            answer = 0;
+    close(sock);
+    return answer;
 }

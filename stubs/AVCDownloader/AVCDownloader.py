@@ -1,0 +1,72 @@
+#!/usr/bin/python3
+# Stand-in for the JPB downloader program that CortexAPI.GetJpb hands "ip;pathOnScanner;localPath"
+# with WM_COPYDATA. Its "window" is a unix socket named after its title (this program's name,
+# AVCDownloader) in /tmp/win32-windows-<uid>/, where the user32 stand-in (stubs/Win32) finds it and
+# writes the message: dwData (8 bytes), cbData (4 bytes), then the zero-terminated UTF-8 text.
+# For each message it fetches the file from the scanner, whose files are the folder
+# SCANNERS_ROOT/<ip>/ on this machine, to the local path (first to a temporary name, then renamed,
+# so the file appears whole), and answers one byte (1 = handled).
+# usage: AVCDownloader.py SCANNERS_ROOT
+import os
+import shutil
+import socket
+import struct
+import sys
+
+
+def local(path):
+    return path.replace('\\', '/')
+
+
+def fetch(text):
+    ip, path_on_scanner, local_path = text.split(';')
+    source = os.path.join(sys.argv[1], ip, local(path_on_scanner).replace(':', '').lstrip('/'))
+    target = local(local_path)
+    os.makedirs(os.path.dirname(target) or '.', exist_ok=True)
+    shutil.copyfile(source, target + '.part')
+    os.replace(target + '.part', target)
+    print('fetched %s from %s to %s' % (path_on_scanner, ip, target), flush=True)
+
+
+def read_exact(conn, n):
+    data = b''
+    while len(data) < n:
+        part = conn.recv(n - len(data))
+        if not part:
+            raise ConnectionError('closed')
+        data += part
+    return data
+
+
+title = os.path.splitext(os.path.basename(sys.argv[0]))[0]
+folder = '/tmp/win32-windows-%d' % os.getuid()
+os.makedirs(folder, exist_ok=True)
+address = os.path.join(folder, title)
+if os.path.exists(address):
+    os.remove(address)
+window = socket.socket(socket.AF_UNIX, socket.SOCK_STREAM)
+window.bind(address)
+window.listen(4)
+print('window %s open' % title, flush=True)
+try:
+    while True:
+        conn, _ = window.accept()
+        with conn:
+            try:
+                # FindWindow only connects and closes: no message follows.
+                dw_data, cb_data = struct.unpack('<qi', read_exact(conn, 12))
+                text = read_exact(conn, cb_data).rstrip(b'\0').decode('utf-8')
+            except (OSError, ConnectionError):
+                continue
+            try:
+                fetch(text)
+                answer = b'\1'
+            except (OSError, ValueError) as error:
+                print('message not handled: %s' % error, flush=True)
+                answer = b'\0'
+            try:
+                conn.sendall(answer)
+            except OSError:
+                pass
+finally:
+    os.remove(address)
