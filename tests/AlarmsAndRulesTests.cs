@@ -448,11 +448,16 @@ public class DirectEdgeDeviceTests : IDisposable
         return device;
     }
 
+    /// <summary>
+    /// The direct connector, once the device's first status has been taken.
+    /// </summary>
     static IRulesManagerConnector Connect()
     {
         IRulesManagerConnector connector = RulesManagerConnectorFactory.CreateRulesManagerConnector(
             new EdgeDeviceIdentification("Gate scanner", "iSense", "127.0.0.1", "", "3_0", EdgeDeviceIdentification.s_StandAlone));
         connector.Start();
+        ScannerDesc[] scanners = null;
+        Assert.NotNull(StandIn.Wait(() => connector.GetScannersList(out scanners) == 0 && scanners.Length == 1 ? scanners : null));
         return connector;
     }
 
@@ -510,7 +515,6 @@ public class DirectEdgeDeviceTests : IDisposable
             try
             {
                 ScannerDesc[] scanners = null;
-                Assert.NotNull(StandIn.Wait(() => connector.GetScannersList(out scanners) == 0 && scanners.Length == 1 ? scanners : null));
                 Assert.NotNull(StandIn.Wait(() => connector.GetScannersList(out scanners) == 0 && scanners.Length == 0 ? scanners : null));
             }
             finally

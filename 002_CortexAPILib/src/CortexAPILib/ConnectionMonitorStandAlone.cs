@@ -66,8 +66,8 @@ namespace CortexAPILib
          */
         protected override void ThreadMain() {
             SetThreadPriority(1) ;
-            // The loop never exits. An exception skips the sleep and retries at once.
-            while (true) {
+            // The loop runs until kill clears mRunning. An exception skips the sleep and retries at once.
+            while (mRunning) {
                 try
                 {
                     foreach (DeviceData deviceData in mIGetDeviceData.DevicesData)

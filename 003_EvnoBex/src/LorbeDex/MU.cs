@@ -2797,6 +2797,14 @@ namespace LorbeDex
 
         public static string GetMacAddress()
         {
+            // WMI is not there under Mono: the first adapter that is up, other than loopback, gives it.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
+                    if (nic.OperationalStatus == OperationalStatus.Up && nic.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                        return BitConverter.ToString(nic.GetPhysicalAddress().GetAddressBytes()).Replace('-', ':');
+                return "00-00-00-00-00";
+            }
             ManagementClass mgmtClass = new ManagementClass("Win32_NetworkAdapterConfiguration");
             ManagementObjectCollection moc = mgmtClass.GetInstances();
 
