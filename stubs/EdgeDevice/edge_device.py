@@ -18,8 +18,9 @@ import threading
 import time
 import xml.etree.ElementTree as ET
 
-# Message types, as MU's MSG_* constants name them.
-MSG_STATUS = 0
+# Message types, as MU's MSG_* constants name them (CortexMessageType SETUP, CFG_SENSOR_NUM and
+# SCANNER_MODULE_MSG: what the client hands to the direct connector).
+MSG_UNIT_SETUP = 19         # the StatusMsg
 MSG_DEVICE_MSF_LIST = 89
 MSG_SET_MSF = 101           # e_MsgType_SetMSFMsg: also the type of the MSF sent back
 
@@ -161,7 +162,7 @@ def serve(conn):
             try:
                 with lock:
                     xml = status_xml()
-                send(MSG_STATUS, xml)
+                send(MSG_UNIT_SETUP, xml)
             except OSError:
                 break
             time.sleep(device.get('StatusSeconds', 3))
