@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml;
 using CortexAPILib;
@@ -140,20 +141,15 @@ public sealed class ManagerFixture : IDisposable
     public readonly CortexAPI Api;
     public readonly string Dir = Path.Combine(Path.GetTempPath(), "alarms-rules-" + Guid.NewGuid().ToString("N"));
     public string Connected;
+    public int CustomerNumber;
 
     public ManagerFixture()
     {
         Directory.CreateDirectory(Dir);
-        // The customer number the connection registers with (MU's key) is also the API's own.
-        object customerNumber;
-        if (!MU.GetValueFromMateRegistery(MU.REG_CUSTOMER_NUMBER, out customerNumber) || customerNumber == null)
-            customerNumber = 4321;
         restore = new[]
         {
             StandIn.SetRegistry(MU.GetMainPathKey(), MU.REG_MANAGER_IP, "127.0.0.1"),
             StandIn.SetRegistry(MU.GetMainPathKey(), MU.REG_MANAGER_PORT, StandIn.FreePort() - (int)MU.enDeviceType.RulesMgr),
-            StandIn.SetRegistry(MU.GetMainPathKey(), MU.REG_CUSTOMER_NUMBER, customerNumber),
-            StandIn.SetRegistry(StandIn.ApiKey, MU.REG_CUSTOMER_NUMBER, customerNumber),
             StandIn.SetRegistry(StandIn.ApiKey, "WorkingDirectory", Dir + "/"),
             StandIn.SetRegistry(StandIn.ApiKey, "Alarm files directory", Dir + "/alarms/"),
             StandIn.SetRegistry(StandIn.ApiKey, "DownloadApp", "AVCDownloader"),
@@ -167,6 +163,8 @@ public sealed class ManagerFixture : IDisposable
         Api.Events.RegisterOnConnect(s => Connected = s, true);
         Api.CortexApiStart();
         Assert.NotNull(StandIn.Wait(() => Connected));
+        // The customer number the connection registered with (every Comm of the process shares it).
+        CustomerNumber = int.Parse(Regex.Match(Manager.WaitFor(" is customer "), " is customer (-?[0-9]+)").Groups[1].Value);
     }
 
     public void Dispose()
@@ -247,15 +245,15 @@ public class AlarmsAndRulesTests : IClassFixture<ManagerFixture>
         Assert.Equal(new byte[] { 1, 2, 3 }, thumbnail);
 
         // Confirm, send and return go on to the VCA server named: this client.
-        Assert.Equal("0", api.AlarmConfirmToVCAServer(api.CustomerNumber, 1));
+        Assert.Equal("0", api.AlarmConfirmToVCAServer(fixture.CustomerNumber, 1));
         for (int i = 0; i < 100 && confirmed == 0; i++)
             Thread.Sleep(50);
         Assert.Equal(1, confirmed);
-        Assert.Equal("0", api.AlarmSendToVCAServer(api.CustomerNumber, "1"));
-        Assert.Equal(api.CustomerNumber + "-1", StandIn.Wait(() => sent));
+        Assert.Equal("0", api.AlarmSendToVCAServer(fixture.CustomerNumber, "1"));
+        Assert.Equal(fixture.CustomerNumber + "-1", StandIn.Wait(() => sent));
         sent = null;
-        Assert.Equal("0", api.AlarmReturnToVCAServer(api.CustomerNumber, "1"));
-        Assert.Equal(api.CustomerNumber + "@1", StandIn.Wait(() => sent));
+        Assert.Equal("0", api.AlarmReturnToVCAServer(fixture.CustomerNumber, "1"));
+        Assert.Equal(fixture.CustomerNumber + "@1", StandIn.Wait(() => sent));
 
         fixture.Manager.Send("io 101 2 start");
         Assert.Equal("101/2", StandIn.Wait(() => io));
