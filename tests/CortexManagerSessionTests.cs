@@ -409,7 +409,7 @@ public class CortexManagerJobTests : IClassFixture<StartedViewer>
         Assert.True(api.AddUserChannelToVRP(new VRPUserChannelData()) > 0);
         Assert.Equal(0, api.SelectChannelToVRP(channel));
         Assert.Equal(0, api.SelectGroupToVRP(group));
-        Assert.Equal(0, api.SelectDeviceToVRP(101, 1));
+        Assert.Equal(1, api.SelectDeviceToVRP(101, 1)); // the one alarm of feed 101/1 in the data file
         string json;
         Assert.Equal(0, api.SelectAllDeviceToVRP("admin", out json));
         Assert.Contains("\"DeviceName\":\"NVR-1\"", json);

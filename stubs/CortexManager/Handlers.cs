@@ -537,7 +537,7 @@ namespace CortexManager
         }
 
         /// <summary>
-        /// The alarms of the state that belong to what is selected (none until alarms are kept).
+        /// The alarms of the state that belong to what is selected.
         /// </summary>
         static int AlarmCount(Func<XElement, bool> belongs)
         {
