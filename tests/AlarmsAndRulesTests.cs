@@ -262,18 +262,22 @@ public class AlarmsAndRulesTests : IClassFixture<ManagerFixture>
     }
 
     [Fact]
-    public void JpbDownloadFetchesTheFileFromTheScanner()
+    public void JpbDownloadStartsTheDownloaderAndGetsTheFileFromTheScanner()
     {
-        string scanners = Path.Combine(fixture.Dir, "scanners");
-        Directory.CreateDirectory(Path.Combine(scanners, "127.0.0.1", "jpbs"));
-        File.WriteAllBytes(Path.Combine(scanners, "127.0.0.1", "jpbs", "1.jpb"), new byte[] { 7, 7, 7 });
-        using (StandIn downloader = new StandIn("python3", Path.Combine(StandIn.Root, "stubs", "AVCDownloader", "AVCDownloader.py") + " " + scanners))
+        // The downloader program in the working directory: the stand-in, with the scanners' files beside it.
+        Directory.CreateDirectory(Path.Combine(fixture.Dir, "scanners", "127.0.0.1", "jpbs"));
+        File.WriteAllBytes(Path.Combine(fixture.Dir, "scanners", "127.0.0.1", "jpbs", "1.jpb"), new byte[] { 7, 7, 7 });
+        Process.Start("ln", "-s " + Path.Combine(StandIn.Root, "stubs", "AVCDownloader", "AVCDownloader.py") + " " + Path.Combine(fixture.Dir, "AVCDownloader.exe")).WaitForExit();
+        string here = Path.Combine(fixture.Dir, "alarms", "Viewer", "1.jpb");
+        // The first call starts the program, whose window may not be open yet; later calls find it.
+        int rc = api.GetJpb("127.0.0.1", @"jpbs\1.jpb", here);
+        for (int i = 0; i < 50 && rc != 0; i++)
         {
-            downloader.WaitFor("window AVCDownloader open");
-            string here = Path.Combine(fixture.Dir, "alarms", "Viewer", "1.jpb");
-            Assert.Equal(0, api.GetJpb("127.0.0.1", @"jpbs\1.jpb", here));
-            Assert.Equal(new byte[] { 7, 7, 7 }, File.ReadAllBytes(here));
+            Thread.Sleep(100);
+            rc = api.GetJpb("127.0.0.1", @"jpbs\1.jpb", here);
         }
+        Assert.Equal(0, rc);
+        Assert.Equal(new byte[] { 7, 7, 7 }, File.ReadAllBytes(here));
     }
 
     [Fact]

@@ -6,7 +6,10 @@
 # For each message it fetches the file from the scanner, whose files are the folder
 # SCANNERS_ROOT/<ip>/ on this machine, to the local path (first to a temporary name, then renamed,
 # so the file appears whole), and answers one byte (1 = handled).
-# usage: AVCDownloader.py SCANNERS_ROOT
+# GetJpb starts <WorkingDirectory>AVCDownloader.exe when no such window is open: a link of that name
+# to this file does, and SCANNERS_ROOT is then the folder scanners beside the link. A program that
+# started it (with no SCANNERS_ROOT) ends it by ending.
+# usage: AVCDownloader.py [SCANNERS_ROOT]
 import os
 import shutil
 import socket
@@ -20,7 +23,7 @@ def local(path):
 
 def fetch(text):
     ip, path_on_scanner, local_path = text.split(';')
-    source = os.path.join(sys.argv[1], ip, local(path_on_scanner).replace(':', '').lstrip('/'))
+    source = os.path.join(root, ip, local(path_on_scanner).replace(':', '').lstrip('/'))
     target = local(local_path)
     os.makedirs(os.path.dirname(target) or '.', exist_ok=True)
     shutil.copyfile(source, target + '.part')
@@ -39,6 +42,8 @@ def read_exact(conn, n):
 
 
 title = os.path.splitext(os.path.basename(sys.argv[0]))[0]
+root = sys.argv[1] if len(sys.argv) > 1 else os.path.join(os.path.dirname(os.path.abspath(sys.argv[0])), 'scanners')
+parent = os.getppid()
 folder = '/tmp/win32-windows-%d' % os.getuid()
 os.makedirs(folder, exist_ok=True)
 address = os.path.join(folder, title)
@@ -47,10 +52,15 @@ if os.path.exists(address):
 window = socket.socket(socket.AF_UNIX, socket.SOCK_STREAM)
 window.bind(address)
 window.listen(4)
+window.settimeout(1)
 print('window %s open' % title, flush=True)
 try:
-    while True:
-        conn, _ = window.accept()
+    while len(sys.argv) > 1 or os.getppid() == parent:
+        try:
+            conn, _ = window.accept()
+        except socket.timeout:
+            continue
+        conn.settimeout(None)
         with conn:
             try:
                 # FindWindow only connects and closes: no message follows.
