@@ -426,19 +426,24 @@ public class AlarmsAndRulesTests : IClassFixture<ManagerFixture>
 public class DirectEdgeDeviceTests : IDisposable
 {
     readonly string dir = Path.Combine(Path.GetTempPath(), "edge-device-" + Guid.NewGuid().ToString("N"));
-    readonly Action restore;
+    readonly Action[] restore;
 
     public DirectEdgeDeviceTests()
     {
         Directory.CreateDirectory(dir);
         File.Copy(Path.Combine(StandIn.Root, "stubs", "EdgeDevice", "edge_device.json"), Path.Combine(dir, "device.json"));
-        restore = StandIn.SetRegistry(MU.GetMainPathKey(), "wan_timeout", "3");
+        restore = new[]
+        {
+            StandIn.SetRegistry(MU.GetMainPathKey(), "wan_timeout", "3"),
+            StandIn.SetRegistry(MU.GetMainPathKey(), MU.REG_MANAGER_PORT, StandIn.FreePort() - (int)MU.enDeviceType.ENDEVICE_EDGE),
+        };
     }
 
     public void Dispose()
     {
         RulesManagerConnectorFactory.CleanUp();
-        restore();
+        foreach (Action undo in restore)
+            undo();
         Directory.Delete(dir, true);
     }
 
