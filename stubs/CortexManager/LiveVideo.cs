@@ -1,5 +1,5 @@
 // Live video and audio requests of the Cortex manager stand-in (see Program.cs), apart from
-// Handlers.cs. StartLiveVideoMsg is passed on to the viewer as REQ_LIVE_VIDEO (PrepareForLiveVideo,
+// Handlers.cs; added to its table when the stand-in starts (AlarmsRulesMaps.cs). StartLiveVideoMsg is passed on to the viewer as REQ_LIVE_VIDEO (PrepareForLiveVideo,
 // with the feed's size and, when its Feed has RTSPSupported="1", the stream's FeedVideoURL); the
 // viewer's acknowledgement, with the channel it accepts the video on, answers the request.
 // StopLiveVideoMsg goes back as STOP_RECEIVING_VIDEO. Overlay, video size and frame rate are kept
@@ -26,12 +26,6 @@ namespace CortexManager
             { "AudioSessionStop", OnAudioSession },
             { "GetAudioChansMsg", OnGetAudioChannels },
         };
-
-        static Program()
-        {
-            foreach (KeyValuePair<string, Handler> handler in LiveVideoHandlers)
-                Handlers[handler.Key] = handler.Value;
-        }
 
         // PrepareForLiveVideo session ID -> the viewer's StartLiveVideoMsg it answers.
         static readonly Dictionary<string, XElement> sPendingLiveVideo = new Dictionary<string, XElement>();
