@@ -1,7 +1,8 @@
 // Live video and audio requests of the Cortex manager stand-in (see Program.cs), apart from
-// Handlers.cs; added to its table when the stand-in starts (AlarmsRulesMaps.cs). StartLiveVideoMsg is passed on to the viewer as REQ_LIVE_VIDEO (PrepareForLiveVideo,
-// with the feed's size and, when its Feed has RTSPSupported="1", the stream's FeedVideoURL); the
-// viewer's acknowledgement, with the channel it accepts the video on, answers the request.
+// Handlers.cs and added to its table when the stand-in starts (AlarmsRulesMaps.cs).
+// StartLiveVideoMsg is passed on to the viewer as REQ_LIVE_VIDEO (PrepareForLiveVideo, with the
+// feed's size and, when its Feed has RTSPSupported="1", the stream's FeedVideoURL); the viewer's
+// acknowledgement, with the channel it accepts the video on, answers the request.
 // StopLiveVideoMsg goes back as STOP_RECEIVING_VIDEO. Overlay, video size and frame rate are kept
 // on the Feed (Overlay, VideoSize, DFR of MaxDFR); audio sessions and channels are answered from the
 // Device (AudioBitsPerSample, AudioSamplesPerSecond, AudioChannel elements).
