@@ -140,6 +140,9 @@ namespace CortexAPILib
                 }
             }
             mStarted = false;
+            // The audio servers start here and end at once while the reset of an API stopped
+            // before is still set.
+            CortexAPI.GotReset = false;
             audioMgr = new AudioManager(owner, mComm.localIP());
             customerNumber2IsWan = new Hashtable();
 
