@@ -81,8 +81,13 @@ public class LiveVideoTests : IDisposable
         probe.Stop();
         MU.SetValueInMateRegistery(MU.REG_MANAGER_IP, "127.0.0.1");
         Start("mono", "\"" + Path.Combine(bin, "CortexManager.exe") + "\" --port " + MU.GetDeviceTypePort(MU.enDeviceType.Viewer) + " --data \"" + data + "\"", "listening");
+        ConnectViewer(owner);
+    }
 
+    void ConnectViewer(Control owner, int msBeforeStart = 0)
+    {
         viewer = new CortexAPI("Viewer", MU.enDeviceType.Viewer, owner);
+        Thread.Sleep(msBeforeStart);
         ManualResetEvent connected = new ManualResetEvent(false);
         viewer.Events.RegisterOnConnect(text => connected.Set(), true);
         Assert.Equal(0, viewer.CortexApiStart());
@@ -545,12 +550,16 @@ public class LiveVideoTests : IDisposable
         Environment.SetEnvironmentVariable("DIRECTSOUND_CAPTURE_FILE", capture);
         // AudioManager listens at the address the viewer takes for its own before it connects.
         string viewerAddress = System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName())[0].ToString();
-        StartViewer(null, new Control(), device =>
+        StartViewer(null, null, device =>
         {
             device.SetAttributeValue("IP", viewerAddress);
             device.Add(new XElement("AudioChannel", new XAttribute("Type", "Mic"), new XAttribute("Number", 1), new XAttribute("Nickname", "Door"), new XAttribute("Status", "Active")),
                 new XElement("AudioChannel", new XAttribute("Type", "Speaker"), new XAttribute("Number", 1), new XAttribute("Nickname", "Hall"), new XAttribute("Status", "Idle")));
         });
+        // A viewer that comes after a stopped one, with a control for its sound device, and takes
+        // a moment between its making and its start.
+        viewer.CrtxApiStop();
+        ConnectViewer(new Control(), 500);
 
         CortexAPILib.CrtxApiTypes.AudioChanDesc[] mics, speakers;
         Assert.Equal(0, viewer.GetAudioChannels(Scanner, out mics, out speakers));
