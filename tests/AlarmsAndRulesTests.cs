@@ -267,17 +267,30 @@ public class AlarmsAndRulesTests : IClassFixture<ManagerFixture>
         // The downloader program in the working directory: the stand-in, with the scanners' files beside it.
         Directory.CreateDirectory(Path.Combine(fixture.Dir, "scanners", "127.0.0.1", "jpbs"));
         File.WriteAllBytes(Path.Combine(fixture.Dir, "scanners", "127.0.0.1", "jpbs", "1.jpb"), new byte[] { 7, 7, 7 });
-        Process.Start("ln", "-s " + Path.Combine(StandIn.Root, "stubs", "AVCDownloader", "AVCDownloader.py") + " " + Path.Combine(fixture.Dir, "AVCDownloader.exe")).WaitForExit();
+        string link = Path.Combine(fixture.Dir, "AVCDownloader.exe");
+        Process.Start("ln", "-s " + Path.Combine(StandIn.Root, "stubs", "AVCDownloader", "AVCDownloader.py") + " " + link).WaitForExit();
         string here = Path.Combine(fixture.Dir, "alarms", "Viewer", "1.jpb");
-        // The first call starts the program, whose window may not be open yet; later calls find it.
-        int rc = api.GetJpb("127.0.0.1", @"jpbs\1.jpb", here);
-        for (int i = 0; i < 50 && rc != 0; i++)
+        try
         {
-            Thread.Sleep(100);
-            rc = api.GetJpb("127.0.0.1", @"jpbs\1.jpb", here);
+            // The first call starts the program, whose window may not be open yet; once it is, a call finds it.
+            api.GetJpb("127.0.0.1", @"jpbs\1.jpb", here);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (MU.FindWindow(null, "AVCDownloader") == IntPtr.Zero && watch.ElapsedMilliseconds < 20000)
+                Thread.Sleep(100);
+            Assert.Equal(0, api.GetJpb("127.0.0.1", @"jpbs\1.jpb", here));
+            Assert.Equal(new byte[] { 7, 7, 7 }, File.ReadAllBytes(here));
         }
-        Assert.Equal(0, rc);
-        Assert.Equal(new byte[] { 7, 7, 7 }, File.ReadAllBytes(here));
+        finally
+        {
+            // The downloader GetJpb started ends with the test, not only with the test process.
+            foreach (string proc in Directory.GetDirectories("/proc"))
+                try
+                {
+                    if (File.ReadAllText(Path.Combine(proc, "cmdline")).Contains(link))
+                        Process.GetProcessById(int.Parse(Path.GetFileName(proc))).Kill();
+                }
+                catch (Exception) { }
+        }
     }
 
     [Fact]

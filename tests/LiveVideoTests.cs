@@ -53,6 +53,9 @@ public class LiveVideoTests : IDisposable
             if (savedLimit == null) key.DeleteValue(MU.REG_VIDEO_RECORDING_LIMIT, false); else key.SetValue(MU.REG_VIDEO_RECORDING_LIMIT, savedLimit);
         }
         try { Directory.Delete(dir, true); } catch { }
+        // The audio test's sound files are for it alone.
+        Environment.SetEnvironmentVariable("DIRECTSOUND_PLAY_FILE", null);
+        Environment.SetEnvironmentVariable("DIRECTSOUND_CAPTURE_FILE", null);
     }
 
     // The manager stand-in, with the scanner's first feed at the test's picture size (and, for
@@ -344,13 +347,31 @@ public class LiveVideoTests : IDisposable
         Assert.Equal(DialogResult.OK, result);
     }
 
-    static void WaitUntilRecordingEnds(int timeoutMs)
+    static void WaitUntilRecordingEnds(string file, int timeoutMs)
     {
         Stopwatch watch = Stopwatch.StartNew();
         while (RecordingFeed.Instance.InProggress && watch.ElapsedMilliseconds < timeoutMs)
             Thread.Sleep(100);
         Assert.False(RecordingFeed.Instance.InProggress, "the recording did not end");
-        Thread.Sleep(300); // its writer closes the files as it ends
+        // Its writer closes the files as it ends: until then they cannot be opened exclusively.
+        while (!Closed(file) || !Closed(file + ".Raw"))
+        {
+            Assert.True(watch.ElapsedMilliseconds < timeoutMs + 5000, "the recording's files stayed open");
+            Thread.Sleep(50);
+        }
+    }
+
+    static bool Closed(string file)
+    {
+        try
+        {
+            using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.None))
+                return true;
+        }
+        catch (IOException)
+        {
+            return false;
+        }
     }
 
     // The JPB file: its header (size, magic, height, width) and one record a frame, the first
@@ -401,10 +422,13 @@ public class LiveVideoTests : IDisposable
         Assert.True(RecordingFeed.Instance.PrepareForRecording(Scanner, Feed));
         Assert.False(RecordingFeed.Instance.PrepareForRecording(Scanner, Feed));
         Assert.True(PushFrames("MP4", m4v, 10, 50).WaitForExit(20000));
-        frames.Next();
-        Thread.Sleep(500);
+        // The recording's writer has written all ten frames (its count) before the stop.
+        System.Reflection.FieldInfo written = typeof(RecordingFeed).GetField("frameCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        Stopwatch watch = Stopwatch.StartNew();
+        while ((int)written.GetValue(RecordingFeed.Instance) < 10 && watch.ElapsedMilliseconds < 15000)
+            Thread.Sleep(50);
         RecordingFeed.Instance.Stop();
-        WaitUntilRecordingEnds(5000);
+        WaitUntilRecordingEnds(file + ".mm4", 5000);
         // MPEG-4 frames make an .mm4 file.
         CheckRecording(file + ".mm4", sent, 10);
     }
@@ -481,7 +505,7 @@ public class LiveVideoTests : IDisposable
         Assert.True(PushFrames("RGB", small, 3, 50).WaitForExit(20000));
         Thread.Sleep(25000);
         Assert.True(RecordingFeed.Instance.InProggress);
-        WaitUntilRecordingEnds(10000);
+        WaitUntilRecordingEnds(gap + ".AVC", 10000);
         // Frames that are not MPEG-4 make an .AVC file.
         CheckRecording(gap + ".AVC", sent, 3);
 
@@ -490,7 +514,7 @@ public class LiveVideoTests : IDisposable
         ChooseRecordingFile(limit);
         Assert.True(RecordingFeed.Instance.PrepareForRecording(Scanner, Feed));
         Assert.True(PushFrames("RGB", small, 1010, 0).WaitForExit(20000));
-        WaitUntilRecordingEnds(30000);
+        WaitUntilRecordingEnds(limit + ".AVC", 30000);
         CheckRecording(limit + ".AVC", sent, 1000);
     }
 

@@ -48,7 +48,14 @@ folder = '/tmp/win32-windows-%d' % os.getuid()
 os.makedirs(folder, exist_ok=True)
 address = os.path.join(folder, title)
 if os.path.exists(address):
-    os.remove(address)
+    # A window of this title that answers is another instance's: that one serves the messages.
+    try:
+        with socket.socket(socket.AF_UNIX, socket.SOCK_STREAM) as other:
+            other.connect(address)
+        print('window %s already open' % title, flush=True)
+        sys.exit(0)
+    except OSError:
+        os.remove(address)
 window = socket.socket(socket.AF_UNIX, socket.SOCK_STREAM)
 window.bind(address)
 window.listen(4)

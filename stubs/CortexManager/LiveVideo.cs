@@ -37,7 +37,7 @@ namespace CortexManager
             XElement feed = Feed(request.Element("FeedID"));
             if (feed == null)
             {
-                Reply(session, request, 1);
+                Reply(session, request, MU.API_ERR_NO_SUCH_FEED);
                 return;
             }
             string id = (++sLiveVideoSessionID).ToString();
@@ -86,7 +86,7 @@ namespace CortexManager
             XElement feed = Feed(request.Element("FeedID"));
             if (feed == null)
             {
-                Reply(session, request, 1);
+                Reply(session, request, MU.API_ERR_NO_SUCH_FEED);
                 return;
             }
             int max = (int?)feed.Attribute("MaxDFR") ?? 25;

@@ -1,7 +1,7 @@
 #!/usr/bin/python3
 # Stand-in for an RTSP camera: serves the MPEG-4 (part 2) video of an MP4 file (e.g. made with
 # `ffmpeg -loop 1 -i picture.png -t 20 -r 10 -c:v mpeg4 stream.mp4`) over RTSP on 127.0.0.1, in
-# real time, with GStreamer's RTSP server (Debian: gstreamer1.0-rtsp, python3-gi,
+# real time, with GStreamer's RTSP server (Debian: gir1.2-gst-rtsp-server-1.0, python3-gi,
 # gstreamer1.0-plugins-good). Each client gets the stream from its start.
 # usage: rtsp_camera.py STREAM.mp4 [PORT] [PATH]   ->   rtsp://127.0.0.1:PORT/PATH
 import sys
