@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using CortexAPILib;
 using CortexAPILib.CrtxApiTypes;
@@ -41,10 +39,7 @@ public class CortexManagerProcess : IDisposable
         }
         // A free port less the viewer's type as Manager_Port; the client adds the type back
         // (unless an earlier API of this process has read Manager_Port already).
-        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        int port = ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
+        int port = StandIn.FreePort();
         MU.SetValueInMateRegistery(MU.REG_MANAGER_IP, "127.0.0.1");
         MU.SetValueInMateRegistery(MU.REG_MANAGER_PORT, port - (int)MU.enDeviceType.Viewer);
         port = MU.GetDeviceTypePort(MU.enDeviceType.Viewer);

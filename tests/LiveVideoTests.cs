@@ -78,10 +78,7 @@ public class LiveVideoTests : IDisposable
         state.Save(data);
         // The viewer's port is Manager_Port plus its device type; the base is read once a process,
         // so a free one is set only for the first reading.
-        System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        MU.SetValueInMateRegistery(MU.REG_MANAGER_PORT, ((System.Net.IPEndPoint)probe.LocalEndpoint).Port - (int)MU.enDeviceType.Viewer);
-        probe.Stop();
+        MU.SetValueInMateRegistery(MU.REG_MANAGER_PORT, StandIn.FreePort() - (int)MU.enDeviceType.Viewer);
         MU.SetValueInMateRegistery(MU.REG_MANAGER_IP, "127.0.0.1");
         Start("mono", "\"" + Path.Combine(bin, "CortexManager.exe") + "\" --port " + MU.GetDeviceTypePort(MU.enDeviceType.Viewer) + " --data \"" + data + "\"", "listening");
         ConnectViewer(owner);
@@ -524,10 +521,7 @@ public class LiveVideoTests : IDisposable
         byte[] picture = MakePicture(Path.Combine(dir, "picture.png"));
         string mp4 = Path.Combine(dir, "picture.mp4");
         Run("ffmpeg", "-v error -y -loop 1 -i \"" + Path.Combine(dir, "picture.png") + "\" -t 20 -r 10 -c:v mpeg4 -q:v 2 -g 10 \"" + mp4 + "\"");
-        System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = StandIn.FreePort();
         Start("/usr/bin/python3", "\"" + Path.Combine(bin, "rtsp_camera.py") + "\" \"" + mp4 + "\" " + port + " cam", "rtsp://");
         // The manager tells the viewer that the feed is an RTSP stream, at the camera's address.
         StartViewer("rtsp://127.0.0.1:" + port + "/cam");
