@@ -213,6 +213,7 @@ public class AlarmsAndRulesTests : IClassFixture<ManagerFixture>
         Assert.Equal(0, api.GetAlarmByAlarmID(2, false, out ad, out thumbnail, out layout));
         Assert.Equal("DVR-0002", ad.DvrAlarmID);
         Assert.Equal(Convert.FromBase64String("/9j/4AAQSkZJRgABAg=="), thumbnail);
+        Assert.Equal(new byte[] { 9, 9, 9 }, layout);
         Assert.Equal(0, api.GetAlarmByDVRAlarmID("DVR-0002", false, out ad));
         Assert.Equal(12, ad.ScannerAlarmID);
 
@@ -335,6 +336,7 @@ public class AlarmsAndRulesTests : IClassFixture<ManagerFixture>
         Assert.Equal(0, api.GetMSF(101, 1, "Gate day.msf", out msf, out ims));
         Assert.Contains("LOITERING", msf);
         Assert.Equal(Convert.FromBase64String("SU1TAQM="), ims);
+        Assert.Equal(MU.API_ERR_FILE_NOT_FOUND, api.GetMSF(101, 1, "Gate noon.msf", out msf, out ims));
         Assert.Equal(new[] { "INTRUSION" }, api.GetActiveRuleType(101, 1));
 
         // ActiveMSF leaves the last rule file of the feed the only one enabled.

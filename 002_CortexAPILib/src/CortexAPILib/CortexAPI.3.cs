@@ -420,18 +420,20 @@ namespace CortexAPILib
                 return sts;
             }
 
-            l = xmlDoc.GetElementsByTagName("ReturnCode");
+            if ("" == msf)
+            {
+                MU.OutputDebugString("CortexAPI - GetMSF found no MSFs");
+                return 0;
+            }
+
+            XmlDocument reply = new XmlDocument();
+            reply.LoadXml(msf);
+            l = reply.GetElementsByTagName("ReturnCode");
             if (l.Count != 0)
             {
                 int code = Convert.ToInt32(l[0].FirstChild.InnerText.Trim());
                 MU.OutputDebugString("CortexAPI - GetMSF received an error reply, code - " + code);
                 return code;
-            }
-
-            if ("" == msf)
-            {
-                MU.OutputDebugString("CortexAPI - GetMSF found no MSFs");
-                return 0;
             }
 
             if (ims == null)

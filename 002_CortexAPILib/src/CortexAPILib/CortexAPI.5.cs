@@ -600,10 +600,9 @@ namespace CortexAPILib
                     ad.ThumbnailSize = inData.Length;
                 ManagedFrameHeader mfh = new ManagedFrameHeader();
                 int mfhSize = Marshal.SizeOf(mfh);
-                // The thumbnail JPEG length is taken as the whole received payload. The layout
-                // bytes are then copied from that offset onward. The negative-size guard keeps the
-                // array allocation from throwing.
-                ad.ThumbnailJpgSize = ad.ThumbnailSize;
+                // The thumbnail JPEG is the received payload less the layout bytes that follow it.
+                // The negative-size guard keeps the array allocation from throwing.
+                ad.ThumbnailJpgSize = ad.ThumbnailSize - ad.ThumbnailLayoutSize;
                 if (ad.ThumbnailJpgSize < 0)
                 {
                     MU.OutputDebugString("ad.ThumbnailJpgSize has a negative value");
