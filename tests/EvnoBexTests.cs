@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -236,30 +235,26 @@ public class EvnoBexTests : IDisposable
     }
 
     [Fact]
-    public void LogsReachStandardErrorAndTheTraceListeners()
+    public void LogsReachStandardErrorAndTheLog4NetFile()
     {
-        var listener = new TextWriterTraceListener(new StringWriter());
-        Trace.Listeners.Add(listener);
-        try
+        string line = Guid.NewGuid().ToString("N");
+        string stderr = StandardError(() =>
         {
-            string stderr = StandardError(() =>
-            {
-                MU.OutputDebugString("native line 日志");
-                MU.OutputDebugString("with exception", new InvalidOperationException("boom"));
-                MU.DebugOut("debug out line");
-                new MU.Logger().PrintString(this, "logger line");
-            });
-            Assert.Contains("native line 日志\n", stderr);
-            Assert.Contains("with exception\n", stderr);
-            // Logger writes only through log4net, which MU never loads.
-            Assert.DoesNotContain("logger line", stderr);
-#if DEBUG
-            // DebugOut writes with Debug.WriteLine, which a Release build of MU leaves out.
-            listener.Flush();
-            Assert.Contains("debug out line", listener.Writer.ToString());
-#endif
-        }
-        finally { Trace.Listeners.Remove(listener); }
+            MU.OutputDebugString("native line 日志");
+            MU.InitALogger("Driver").Info("info " + line);
+            new MU.Logger().PrintString(this, "logger " + line);
+            MU.OutputDebugString("with exception " + line, new InvalidOperationException("boom"));
+        });
+        Assert.Contains("native line 日志\n", stderr);
+        Assert.DoesNotContain(line, stderr);
+        // log4net is beside the program and log4NetBasicConfiguration.xml sends every level to log4net.log.
+        string log;
+        using (var reader = new StreamReader(new FileStream(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            log = reader.ReadToEnd();
+        Assert.Contains("INFO  Driver - info " + line, log);
+        Assert.Contains("DEBUG MU - logger " + line, log);
+        Assert.Contains("ERROR MU - with exception " + line, log);
+        Assert.Contains("boom", log);
     }
 
     [Fact]

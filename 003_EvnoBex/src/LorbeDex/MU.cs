@@ -18,6 +18,7 @@ using System.Reflection;
 using System.Diagnostics.CodeAnalysis;
 using System.Management;
 using System.Collections.Generic;
+using System.Configuration;
 
 namespace LorbeDex
 {
@@ -43,8 +44,8 @@ namespace LorbeDex
         }
         private static void InitLoggerModule()
         {
-            // TryLoadLog4Net always returns false, so s_UseLog4Net stays false and s_MULogger
-            // stays null. Every log4net branch below is skipped in practice.
+            // Without log4net beside the program TryLoadLog4Net returns false, so s_UseLog4Net
+            // stays false, s_MULogger stays null and every log4net branch below is skipped.
             s_UseLog4Net = Log4NetLoader.Instance.UseLog4Net;
             if (s_UseLog4Net)
             {
@@ -309,7 +310,41 @@ namespace LorbeDex
             [ExcludeFromCodeCoverage]
             internal bool TryLoadLog4Net()
             {
-                return false;
+                try
+                {
+                    // The name is matched without case: the package's file is log4net.dll.
+                    string dir = AppDomain.CurrentDomain.BaseDirectory;
+                    string dll = Directory.GetFiles(dir).FirstOrDefault(f => string.Equals(Path.GetFileName(f), Log4NetDll, StringComparison.OrdinalIgnoreCase));
+                    if (dll == null)
+                        return false;
+                    Assembly log4NetAssembly = Assembly.LoadFrom(dll);
+                    Type configurator = log4NetAssembly.GetType(Log4NetConfigureClass, true);
+                    Type[] fileParameter = new Type[] { typeof(FileInfo) };
+                    // The external file that the settings name (watched when they say so), else
+                    // the log4net section of the program's configuration, else the default file.
+                    string externalFile = ConfigurationManager.AppSettings[ExternalConfigurationFileSetting];
+                    if (!string.IsNullOrEmpty(externalFile))
+                    {
+                        bool watch;
+                        bool.TryParse(ConfigurationManager.AppSettings[WatchConfigurationFileSetting], out watch);
+                        configurator.GetMethod(watch ? Log4NetConfigureAndWatch : Log4NetConfigure, fileParameter)
+                            .Invoke(null, new object[] { new FileInfo(Path.Combine(dir, externalFile)) });
+                    }
+                    else if (ConfigurationManager.GetSection(Log4NetSection) != null)
+                        configurator.GetMethod(Log4NetConfigure, Type.EmptyTypes).Invoke(null, null);
+                    else
+                        configurator.GetMethod(Log4NetConfigure, fileParameter)
+                            .Invoke(null, new object[] { new FileInfo(Path.Combine(dir, Log4NetDefaultConfiguration)) });
+
+                    s_ALogManager = log4NetAssembly.GetType(Log4NetManager, true);
+                    s_GetLoggerMethodInfo = s_ALogManager.GetMethod(Log4NetGetLogger, new Type[] { typeof(string) });
+                    s_Log4NetAssembly = log4NetAssembly;
+                    return true;
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
             }
 
             #endregion
@@ -317,8 +352,7 @@ namespace LorbeDex
             public IMateLogger GetLogger(string loggerName)
             {
                 IMateLogger alogger = null;
-                // The assembly field is never assigned in the code shown, so this always returns
-                // null here.
+                // Null when TryLoadLog4Net found no log4net.
                 if (s_Log4NetAssembly == null)
                 {
                     return null;
