@@ -127,8 +127,8 @@ namespace 设备查找工具
         /// Both fireworks descriptions are mapped by the switch to the keys of the same name. Any
         /// text edit here shows up against those exact keys.
         /// </summary>
-        public const string NotFireWorksIncludeTypeDescription ="分类_烟火检测_必须包括类型（用‘，’隔开,':'后面是设置该类型的信任值）";
-        public const string FireWorksIncludeTypeDescription = "分类_烟火检测_必须不包括包括类型（用‘，’隔开,':'后面是设置该类型的信任值）";
+        public const string NotFireWorksIncludeTypeDescription ="分类_烟火检测_必须不包括类型（用‘，’隔开,':'后面是设置该类型的信任值）";
+        public const string FireWorksIncludeTypeDescription = "分类_烟火检测_必须包括类型（用‘，’隔开,':'后面是设置该类型的信任值）";
         /// <summary>
         /// The coincidence values are described as either a bare boolean or "True:0.5", a boolean
         /// with a ratio. For "True:0.5", overlap divided by alarm-box area must be &gt;= 0.5.
