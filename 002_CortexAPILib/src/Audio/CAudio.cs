@@ -39,7 +39,7 @@ namespace Audio
         long AvgSpsPlay = 0;
         int SpsPlayCnt = 0;
 
-        static bool m_lowerSampleRate;
+        bool m_lowerSampleRate;
         int twoSec = 16000;
         int zeroCounter = 0;
 
@@ -130,6 +130,7 @@ namespace Audio
             try
             {
                 // Describe the format of the WAV file.
+                m_expandData = false;
                 if (bitsPerSample == 8)
                 {
                     m_expandData = true;
@@ -298,8 +299,9 @@ namespace Audio
         {
             try
             {
-                // 8-bit capture is recorded as 16-bit and narrowed in ProcessCapture; the flag is
-                // static, so it is shared by every instance and never cleared here.
+                // 8-bit capture is recorded as 16-bit and narrowed in ProcessCapture; the flag
+                // belongs to this instance and is set again on every start.
+                m_lowerSampleRate = false;
                 if (bitsPerSample == 8)
                 {
                     bitsPerSample = 16;
