@@ -22,8 +22,14 @@ namespace CallMap
             int callID = entry.CallID;
 
             System.Threading.Monitor.Enter(mCallHash.SyncRoot);
-            mCallHash.Add(callID, entry);
-            System.Threading.Monitor.Exit(mCallHash.SyncRoot);
+            try
+            {
+                mCallHash.Add(callID, entry);
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(mCallHash.SyncRoot);
+            }
 
             return callID;
         }
@@ -194,15 +200,15 @@ namespace CallMap
             int mCallType;
 
             /// <summary>
-            /// Shared ID counter; the lock inside the constructor is on the new instance, so
-            /// concurrent constructors are not serialized against each other.
+            /// Shared ID counter; the lock inside the constructor is on the type, so
+            /// concurrent constructors are serialized against each other.
             /// </summary>
             static int gCallID = 1;
 
 
             public CallMapEntry(int callType, LorbeDex.MateEvent eventHandler)
             {
-                lock (this)
+                lock (typeof(CallMapEntry))
                 {
                     try
                     {
