@@ -313,6 +313,7 @@ namespace CortexAPILib
                 {
                     mContinueSession = true;
                     mPlayDataThread = new Thread(PlayStreamThread);
+                    mPlayDataThread.IsBackground = true;
                     mPlayDataThread.Start();
                 }
 
