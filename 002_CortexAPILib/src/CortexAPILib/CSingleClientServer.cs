@@ -178,6 +178,10 @@ namespace CortexAPILib
             {
                 MU.WriteDebugString(exp.StackTrace,"ValmeNex server exception " + exp.Message,"CortexAPI",false,"","CortexAPI");
             }
+            finally
+            {
+                m_ServerSock.Stop();
+            }
         }
 
         internal void SendData(byte[] data)
