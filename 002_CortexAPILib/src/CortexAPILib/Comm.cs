@@ -372,7 +372,7 @@ namespace CortexAPILib
                     IPHostEntry ipHostEntry = Dns.GetHostEntry(hostName);
                     mManagerIP = "127.0.0.1";
                     if (0 != ipHostEntry.AddressList.Length)
-                        mManagerIP = ipHostEntry.AddressList[1].ToString();
+                        mManagerIP = ipHostEntry.AddressList[Math.Min(1, ipHostEntry.AddressList.Length - 1)].ToString();
                     MU.SetValueInMateRegistery("Manager_IP", mManagerIP);
                     MU.OutputDebugString("CortexAPI : Couldn't find entry Manager_IP Using " + mManagerIP);
                 }
