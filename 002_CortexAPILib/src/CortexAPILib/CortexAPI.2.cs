@@ -173,6 +173,7 @@ namespace CortexAPILib
 			catch (Exception e)
 			{
 				MU.OutputDebugString("CortexAPI - SendServerReport exception - " + e.Message + "\n", e);
+				return MU.API_ERR_OPPERATION_FAILED;
 			}
 
 			return CrtxApiErrors.Success;
@@ -207,6 +208,7 @@ namespace CortexAPILib
 			catch (Exception e)
 			{
 				MU.OutputDebugString("CortexAPI - SendServerReport exception - " + e.Message + "\n", e);
+				return MU.API_ERR_OPPERATION_FAILED;
 			}
 
 			return CrtxApiErrors.Success;
@@ -222,7 +224,7 @@ namespace CortexAPILib
 				byte[] responseImg = null;
 
 				// The face alarm document must hold a FaceSpotMsg element with at least one child.
-				// A failure here is only logged, and Success is still returned.
+				// A failure here is logged and returns MU.API_ERR_OPPERATION_FAILED.
 				XmlNodeList AlarmStartEevntList = newxmlDoc.GetElementsByTagName("FaceSpotMsg");
 				XmlElement sessionNode = newxmlDoc.CreateElement(CrtxApiTags.SessionID);
 				sessionNode.InnerText = sessionID.ToString();
@@ -235,6 +237,7 @@ namespace CortexAPILib
 			catch (Exception e)
 			{
 				MU.OutputDebugString("CortexAPI - SendServerReport exception - " + e.Message + "\n", e);
+				return MU.API_ERR_OPPERATION_FAILED;
 			}
 
 			return CrtxApiErrors.Success;
@@ -290,8 +293,7 @@ namespace CortexAPILib
 
 			//handle response
 			XmlDocument responseDoc = new XmlDocument();
-			// Parse errors are logged and Success is still returned. scannersList may then be null
-			// or only partly filled, with later entries still null.
+			// Parse errors are logged and the call returns MU.API_ERR_WRONG_XML_FORMAT.
 			try
 			{
 				responseDoc.LoadXml(msgContent);
@@ -473,6 +475,7 @@ namespace CortexAPILib
 			catch (Exception e)
 			{
 				MU.OutputDebugString("CortexAPI - GetScannerDetails exception - " + e.Message + "\n", e);
+				return MU.API_ERR_WRONG_XML_FORMAT;
 			}
 
 			return CrtxApiErrors.Success;
@@ -637,7 +640,7 @@ namespace CortexAPILib
 
 			//handle response
 			XmlDocument responseDoc = new XmlDocument();
-			// Exceptions are logged and Success is returned, so the array may be partly filled.
+			// Exceptions are logged and the call returns MU.API_ERR_WRONG_XML_FORMAT.
 			try
 			{
 				responseDoc.LoadXml(msgContent);
@@ -804,6 +807,7 @@ namespace CortexAPILib
 			catch (Exception e)
 			{
 				MU.OutputDebugString("CortexAPI - GetScannerDetails exception - " + e.Message + "\n", e);
+				return MU.API_ERR_WRONG_XML_FORMAT;
 			}
 
 			return CrtxApiErrors.Success;
