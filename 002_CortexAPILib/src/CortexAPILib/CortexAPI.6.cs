@@ -933,7 +933,7 @@ namespace CortexAPILib
             {
                 // An existing SessionID is overwritten with the new session, so a stale id in the
                 // caller's XML is never sent.
-                nodeList[0].FirstChild.InnerText = session.ToString();
+                nodeList[0].InnerText = session.ToString();
             }
             else
             {
@@ -954,7 +954,7 @@ namespace CortexAPILib
             if (nodeList.Count != 0)
             {
                 // The mapName argument overrides any map name already in the XML.
-                nodeList[0].FirstChild.InnerText = mapName;
+                nodeList[0].InnerText = mapName;
             }
             else
             {
