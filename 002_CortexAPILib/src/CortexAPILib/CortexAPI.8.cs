@@ -289,9 +289,9 @@ namespace CortexAPILib
 
                 xml.XML_END_TAG("FeedID");
 
-                // factor.ToString uses the current culture, so on a comma-decimal locale the
-                // server receives "1,5" and not "1.5".
-                xml.XML_LINE("Factor", factor.ToString());
+                // The factor is written with the invariant culture, so the server receives "1.5"
+                // and not "1,5" whatever the local decimal separator.
+                xml.XML_LINE("Factor", factor.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 xml.XML_LINE("Max_Viewer_Output_res", maxViewerOutputResolution.ToString());
                 xml.XML_END_TAG("ZoomOutMsg");
 
