@@ -64,9 +64,12 @@ namespace CortexAPILib
             nodelist = xmlDoc.GetElementsByTagName("ReturnCode");
             if (nodelist.Count != 0)
             {
+                resultCode = Convert.ToInt32(nodelist[0].InnerText);
+                if (resultCode != 0)
+                    return resultCode;
                 nodelist = xmlDoc.GetElementsByTagName("DeviceMessage");
                 // Assumes a DeviceMessage element with a child node exists whenever ReturnCode
-                // does; if it is absent, nodelist[0] is null and the call throws instead of
+                // reports success; if it is absent, nodelist[0] is null and the call throws instead of
                 // returning a code.
                 jsonStr = Convert.ToString(nodelist[0].FirstChild.InnerText);
                 // The device text arrives escaped and is converted before it is handed to the
@@ -123,6 +126,9 @@ namespace CortexAPILib
             nodelist = xmlDoc.GetElementsByTagName("ReturnCode");
             if (nodelist.Count != 0)
             {
+                resultCode = Convert.ToInt32(nodelist[0].InnerText);
+                if (resultCode != 0)
+                    return resultCode;
                 nodelist = xmlDoc.GetElementsByTagName("AllAlarmCount");
                 // From here on the return value is the server's alarm count, not a status code, so
                 // callers must treat 0 or more as a count and only nonzero values returned before
@@ -179,6 +185,9 @@ namespace CortexAPILib
             nodelist = xmlDoc.GetElementsByTagName("ReturnCode");
             if (nodelist.Count != 0)
             {
+                resultCode = Convert.ToInt32(nodelist[0].InnerText);
+                if (resultCode != 0)
+                    return resultCode;
                 nodelist = xmlDoc.GetElementsByTagName("AllAlarmCount");
                 resultCode = Convert.ToInt32(nodelist[0].FirstChild.InnerText);
             }
