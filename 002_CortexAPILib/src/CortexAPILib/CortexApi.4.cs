@@ -543,6 +543,7 @@ namespace CortexAPILib
 
 				byte[] baResp = null;
 
+				strVideoSourceCommonResponse = "";
 				int iResult = HandleCall(iSessionId, strRequest, null, out strResp, out baResp);
 
 				if (iResult != 0)
