@@ -77,6 +77,13 @@ namespace CortexAPILib
       delegateOnXMLMessageFromDeviceInstance = (a, b, c) => { };
       delegateOnAudioChannelStatusChangedInstance = (a, b, c) => { };
       delegateOnVideoSourceReqInstance = (string a) => { };
+      delegateOnFaceSpotEventInstance = (a, b) => { };
+      delegateOnAlarmConfirmEventInstance = (a) => { };
+      delegateOnDeleteDeviceEventInstance = (a, b) => { };
+      delegateOnFeedNameChangeInstance = (a, b, c, h) => { };
+      delegateOnVideoSourceCommonFuncInstance = (string a) => { };
+      delegateOnOCScannerCommonFuncInstance = (string a, byte[] b) => { };
+      delegateOnViewerCommonFuncInstance = (string a) => { };
     }
 
     private CrtxApiTypes.delegateOnAlarmStopEvent delegateOnAlarmStopEventInstance;
