@@ -35,6 +35,8 @@ namespace CortexAPILib.CrtxApiTypes
         {
             this.isActive = isActive;
             this.msfId = msfId;
+            this.feedNumber = feedNum;
+            this.presetNum = presetNum;
             this.msfHexName = msfHexName;
             // The display name is decoded from the hex name as Unicode.
             this.name = MU.FromHexStr(msfHexName, MU.EncodingType.UNICODE); 
