@@ -49,7 +49,7 @@ namespace CortexAPILib
                         mateRegKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\VCA", true);
                     }
 
-                    Object numOfFeeds = mateRegKey.GetValue("NumOfFeeds");
+                    Object numOfFeeds = mateRegKey != null ? mateRegKey.GetValue("NumOfFeeds") : null;
                     Int32 numOfFeedsValue = 0;
                     Int32 TotalFeedsValue = 0;
                     if (numOfFeeds != null)
@@ -57,7 +57,7 @@ namespace CortexAPILib
                         numOfFeedsValue = Convert.ToInt32(numOfFeeds);
                     }
 
-                    numOfFeeds = mateRegKey.GetValue("TotalFeeds");
+                    numOfFeeds = mateRegKey != null ? mateRegKey.GetValue("TotalFeeds") : null;
                     if (numOfFeeds != null)
                     {
                         TotalFeedsValue = Convert.ToInt32(numOfFeeds);
