@@ -103,7 +103,7 @@ namespace CortexAPILib
             {
                 try
                 {
-                    if (client.Available > 0)
+                    if (client.Available > 0 || client.Poll(0, SelectMode.SelectRead))
                     {
                         int tempSize = 0;
                         while (tempSize < MsgNetSize)
