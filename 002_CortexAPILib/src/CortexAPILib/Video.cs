@@ -159,8 +159,8 @@ namespace CortexAPILib
         {
             try
             {
-                // Any slot with this customer and feed matches, including inactive ones; the
-                // lowest index wins.
+                // Only an active slot with this customer and feed matches; the lowest index
+                // wins.
                 int channel = this.GetSessionChannel(customerNumber, feedNumber);
 
                 if (channel < 0)
@@ -207,7 +207,7 @@ namespace CortexAPILib
                     VideoSession session;
                     session = ((VideoSession)(this.mPlayingVideoTable[channelIndex]));
 
-                    if (session.scannerCustNumber == customerNumber)
+                    if (session.active && session.scannerCustNumber == customerNumber)
                     {
                         if (session.feedNumber == feedNumber)
                         {
@@ -294,6 +294,7 @@ namespace CortexAPILib
                                             {
                                                 mEvents.OnFrameReady(mPlayingVideoTable[channel].activeChannel, false, frame, header);
                                             }
+                                            this.mPlayingVideoTable[channel].lastFrame = header.FrameNumber;
                                         }
                                         else
                                         {
