@@ -231,6 +231,10 @@ namespace EdgeDeviceConnection {
           RemoveInvalidEntries(connectionID);
           isRegistered = true;
         }
+        else {
+          numOfRelays = deviceData.numberOfRelays;
+          isRelayActive = deviceData.relayActive;
+        }
 
         string dt = deviceData.deviceTypeStr;
         if (dt.Equals(MU.ManagerDeviceTypeNames[(int)MU.enDevicesType.dt_Pelco], StringComparison.OrdinalIgnoreCase)
