@@ -130,9 +130,8 @@ namespace EdgeDeviceConnection
                     //allows client to send wake-up message in case of network failure. Microsoft network stays visible in network neighborhood, sampleplayer.ActiveNetworkComputers - even if competer was switched off.
                     //This gives a time for Cortex Plugin to send wake-up packet (FF FF FF FF FF FF FF FF FF FF FF FF B1 4B B1 4B F4 0F 10 27)
                     System.Threading.Thread.Sleep(10000);
-                    // This check reads deviceData before the null check below, so a null
-                    // deviceData with delay set throws here.
-                    if(deviceData.State == DeviceState.Registered )
+                    // A null deviceData falls through to the null check below.
+                    if(null != deviceData && deviceData.State == DeviceState.Registered )
                     {                     
                         MU.OutputDebugString( "ScannerAddedRemoved - wakeup allready active");                                    
                         return;
@@ -203,9 +202,8 @@ namespace EdgeDeviceConnection
 
         public void HandleFeedAddedRemovedEvent(DeviceData deviceData, FeedData feedData) 
         {
-            // The struct is wrapped as nullable, so HasValue is always true and the branch below
-            // never runs.
-            FeedDesc? feedDesc = CortexHandlerStandAlone.GetFeedDescFromFeedData(deviceData, feedData);
+            // The descriptor has no value when deviceData or feedData is null.
+            FeedDesc? feedDesc = (null == deviceData || null == feedData) ? (FeedDesc?)null : CortexHandlerStandAlone.GetFeedDescFromFeedData(deviceData, feedData);
 
             if (!feedDesc.HasValue)
             {
