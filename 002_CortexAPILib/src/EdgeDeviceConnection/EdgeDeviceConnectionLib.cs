@@ -160,11 +160,15 @@ namespace EdgeDeviceConnection
                 // Video feed (multiple)
                 XmlNodeList nodeList = xmlDoc.SelectNodes("Device/Feed");
 
-                // Zero matching nodes keeps the previous array, so reloading a document without
-                // feeds leaves the feeds from an earlier load in place.
+                // Zero matching nodes gives an empty array, so reloading a document without
+                // feeds does not keep the feeds from an earlier load.
                 if (nodeList.Count > 0)
                 {
                     m_feedsPropetyBag = new IPropertyBag[nodeList.Count];
+                }
+                else
+                {
+                    m_feedsPropetyBag = new IPropertyBag[0];
                 }
 
                 // Feed order follows document order. Each bag holds exactly four keys, and a
@@ -390,11 +394,15 @@ namespace EdgeDeviceConnection
                 // Meta data tx (multiple)
                 XmlNodeList nodeList = xmlDoc.SelectNodes("Device/MetaDataTrx/Channel");
 
-                // Keeps the old channel array when the document has no channels, just as with
+                // Gives an empty channel array when the document has no channels, just as with
                 // feeds.
                 if (nodeList.Count > 0)
                 {
                     m_MetaDataPropetyBag = new IPropertyBag[nodeList.Count];
+                }
+                else
+                {
+                    m_MetaDataPropetyBag = new IPropertyBag[0];
                 }
 
                 // Each bag keys its values by the MetaDataSender* names, taken from the channel's
