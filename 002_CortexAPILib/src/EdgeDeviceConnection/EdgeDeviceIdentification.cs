@@ -175,17 +175,13 @@ namespace EdgeDeviceConnection
         }
 
         /// <summary>
-        /// The hash covers Type and hashes each field even when it is empty. Objects that Equals
-        /// treats as equal, because one side lacks a field or their Types differ, can therefore get
-        /// different hash codes.
+        /// The hash is the same for every identity. Equals lets a field that one side lacks match
+        /// anything, so no field can take part in the hash without giving equal objects different
+        /// hash codes.
         /// </summary>
         public override int GetHashCode()
         {
-            return ((Type == null) ? String.Empty.GetHashCode() : Type.GetHashCode()) ^
-            ((Version == null) ? String.Empty.GetHashCode() : Version.GetHashCode()) ^
-            ((Name == null) ? String.Empty.GetHashCode() : Name.GetHashCode()) ^
-            ((MAC == null) ? String.Empty.GetHashCode() : MAC.GetHashCode()) ^
-            ((IP == null) ? String.Empty.GetHashCode() : IP.GetHashCode());
+            return 0;
         }
     }
 }
