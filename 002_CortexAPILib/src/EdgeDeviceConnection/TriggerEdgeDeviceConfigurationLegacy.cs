@@ -388,13 +388,13 @@ namespace EdgeDeviceConnection
                 if (String.IsNullOrEmpty(m_ConfigurationAttributes[DisableAutoLearning]))
                     m_ConfigurationAttributes[DisableAutoLearning] = "1"; // Supporting call by reference routine
 
-                m_ConfigurationAttributes[DisableAutoLearning] =            MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, inFaceType + "SROI");
-                if (String.IsNullOrEmpty(m_ConfigurationAttributes[DisableAutoLearning]))
-                    m_ConfigurationAttributes[DisableAutoLearning] = "1"; // Supporting call by reference routine
+                m_ConfigurationAttributes[ShowROI] =                        MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, inFaceType + "SROI");
+                if (String.IsNullOrEmpty(m_ConfigurationAttributes[ShowROI]))
+                    m_ConfigurationAttributes[ShowROI] = "1"; // Supporting call by reference routine
 
-                m_ConfigurationAttributes[DisableAutoLearning] =            MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, inFaceType + "STR");
-                if (String.IsNullOrEmpty(m_ConfigurationAttributes[DisableAutoLearning]))
-                    m_ConfigurationAttributes[DisableAutoLearning] = "1"; // Supporting call by reference routine
+                m_ConfigurationAttributes[ShowTracks] =                     MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, inFaceType + "STR");
+                if (String.IsNullOrEmpty(m_ConfigurationAttributes[ShowTracks]))
+                    m_ConfigurationAttributes[ShowTracks] = "1"; // Supporting call by reference routine
 
                 m_ConfigurationAttributes[EnableClassification] =           MU.NormalizeGetInnerTextFirstNodeByTagName(xmlDoc, inFaceType + "CLF");
                 if (String.IsNullOrEmpty(m_ConfigurationAttributes[EnableClassification]))
