@@ -197,7 +197,7 @@ namespace MvsIp
                         }
 
                         mem = new byte[((m_frameWidth * m_frameHeight * m_bpp) + layoutSize + m_frameHeaderLength) * 2];
-                        RecordingFeed.Instance.AddFrame(customerNumber, m_feedNumber, rdata, xmlSize, msgLen - xmlSize - 32, m_frameHeight, m_frameWidth, true);
+                        RecordingFeed.Instance.AddFrame(customerNumber, m_feedNumber, rdata, xmlSize, msgLen - xmlSize - m_frameHeaderLength, m_frameHeight, m_frameWidth, true);
                         int ret = -1;
                         lock (m_decoderSync)
                         {
@@ -420,7 +420,11 @@ namespace MvsIp
         {
             InitThread(feedNumber);
             FeedInfo feedInfo = this.GetFeed(feedNumber);
-            feedInfo.FeedThread.Start(feedNumber);
+            Thread feedThread = feedInfo.FeedThread;
+            if ((feedThread != null) && (feedThread.ThreadState == ThreadState.Unstarted))
+            {
+                feedThread.Start(feedNumber);
+            }
         }
 
         public void StopThread(int feedNumber)
