@@ -124,6 +124,10 @@ namespace MvsIp
 			if (this.inProggress)
 				return false;
 
+			// The writer of the last recording may still be ending after its stop; its cleanup
+			// resets the state set here, so it is let finish first.
+			if (th != null && th.IsAlive)
+				th.Join();
 			this.inProggress = true;
 			this.firstFrame = true;
 			this.customerID = customerID;
