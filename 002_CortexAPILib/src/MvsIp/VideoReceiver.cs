@@ -368,7 +368,7 @@ namespace MvsIp
                                     if (nBytes == 0) throw new Exception("failed to receive video");
 
                                     totalReceived += nBytes;
-                                    for (int i = 0; i < nBytes; ++i)
+                                    for (int i = 0; i + Math.Max(headerSize, 8) <= nBytes; ++i)
                                     {
                                         if (syncBuffer[i] == 0x02 && syncBuffer[i + 1] == 0x07 &&
                                             syncBuffer[i + 2] == 0x01 && syncBuffer[i + 3] == 0x01)
@@ -383,7 +383,9 @@ namespace MvsIp
 
                                             while (nBytes < IsBlock)
                                             {
-                                                nBytes += client.Receive(syncBuffer, 0, IsBlock - nBytes, SocketFlags.None);
+                                                int got = client.Receive(syncBuffer, 0, IsBlock - nBytes, SocketFlags.None);
+                                                if (got == 0) throw new Exception("failed to receive video");
+                                                nBytes += got;
                                             }
                                             restSynch = true;
                                             break;
