@@ -245,10 +245,10 @@ namespace MvsIp
                 {
                     if (VideoReceiverArray[i].CustomerNumber == customerNumber)
                     {
-                        // The bound check admits 0, which makes feednumber - 1 equal to -1 and
-                        // throws. A feed equal to the length fails the check and falls through to
-                        // the first slot the customer holds.
-                        if (feednumber >= 0 && feednumber < VideoReceiverArray[i].iMemoryPosition.Length)
+                        // The bound check admits 1 to the length, matching the 1-based feed
+                        // number. Any other feed fails the check and falls through to the first
+                        // slot the customer holds.
+                        if (feednumber >= 1 && feednumber <= VideoReceiverArray[i].iMemoryPosition.Length)
                         {
                             int pos = VideoReceiverArray[i].iMemoryPosition[feednumber - 1];
                             if (pos == -1)
