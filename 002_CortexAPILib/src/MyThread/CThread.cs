@@ -16,7 +16,7 @@ namespace MyThread
 	//***************************
 	ThreadStart mThreadStart;
 	Thread mThread;
-	protected bool mRunning;
+	protected volatile bool mRunning;
 
 	//***************************
 	//	THREAD - Member Methods
@@ -49,7 +49,7 @@ namespace MyThread
 		{
 			// Returns 1 if the thread is already running, otherwise 0, so a second thread is never
 			// started over the first.
-			if (mRunning)
+			if (mRunning || (mThread != null && mThread.IsAlive))
 				return 1;
 			mRunning = true;
 
