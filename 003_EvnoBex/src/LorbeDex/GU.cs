@@ -28,7 +28,7 @@ namespace LorbeDex
 					 * is created. This way is much faster and much more simple... */
 					int iTotalPixels = b.Height * b.Width; //720*512
 
-					// Pixels are walked as one run of Width*Height*3 bytes with no per-row step,
+					// Pixels are walked row by row, skipping the padding bytes at each row end,
 					// e.g. 720*512 = 368,640 pixels, or 1,105,920 bytes.
 					for (int i = 0; i < iTotalPixels; i++, p += 3) //iterate THREE bytes
 					{
@@ -37,6 +37,7 @@ namespace LorbeDex
 						tmp = p[0];
 						p[0] = p[2];
 						p[2] = tmp;
+						if ((i + 1) % b.Width == 0) p += stride - b.Width * 3;
 					}
 
 				b.UnlockBits(bmData);
@@ -107,6 +108,7 @@ namespace LorbeDex
 								}
 								iArrayCount += 3;
 							}
+							pOrig = (byte*)(void*)Scan0 + (iOrigRow * 2 + iDoubleLine + 1) * stride;
 
 						}
 
@@ -115,9 +117,10 @@ namespace LorbeDex
 					// Average it all out
 					iArrayCount = 0;
 					Int32 iGhostSize = bmGhost.Height * bmGhost.Width * 3;
-					// The output is also filled as one continuous run of Height*Width*3 bytes.
+					// The output is filled row by row, each row of Width*3 bytes starting at its stride.
 					for (Int32 iGhostPixBytes = 0; iGhostPixBytes < iGhostSize; iGhostPixBytes++)
 					{
+						if (iGhostPixBytes % iEndOfLineAdvance == 0) pGhost = (byte*)(void*)GhostScan0 + (iGhostPixBytes / iEndOfLineAdvance) * bmGhostData.Stride;
 						*pGhost = (byte)(tmpInt32[iArrayCount++] >> 2); //equivalent to sum_of_value/4 (4 is the area of our mini-scanning rec). sum_scanners/(width*height)
 						pGhost++;
 					}
