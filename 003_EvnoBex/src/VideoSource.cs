@@ -65,7 +65,7 @@ namespace EvnoBex
 		public static string Port = "Port";
 		public static string Domain = "Domain";
 		public static string DeleteIntegrationDialogHistory = "Delete all integration dialog history";
-		public static string DeleteDialogHistory = "public static string";
+		public static string DeleteDialogHistory = "Delete all dialog history";
 		public static string MissingProductHelpFile = "Missing product help file";
 		public static string HalfFrameRate = "Half Frame Rate";
 		public static string CurrentNickName = "Current nickname";
