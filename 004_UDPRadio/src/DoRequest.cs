@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Threading;
@@ -92,30 +93,29 @@ namespace UDPRadio
 
                     //设置DNS
 
+                    // An interface without DNS servers counts as one empty entry, so a requested DNS
+                    // is set there too and an empty one leaves the interface as it is.
                     IPAddressCollection dnsServers = properties.DnsAddresses;
-                    if (dnsServers.Count > 0)
+                    foreach (var dns in dnsServers.Count > 0 ? dnsServers.Select(d => d.ToString()) : new[] { "" })
                     {
-                        foreach (var dns in dnsServers)
+                        if (dns != DNS)
                         {
-                            if (dns.ToString() != DNS)
+                            if (!IsAddress(DNS))
                             {
-                                if (!IsAddress(DNS))
-                                {
-                                    resutlt = "设置DNS失败";
-                                    continue;
-                                }
-                                command = "-c interface ip set dns name=\"" + networkInterfaceName +
-                                          "\" source=static addr=" + DNS.Trim() +
-                                          " register=PRIMARY";
-                                string temp_des = RunCmd(command);
-                                if (temp_des.Length == 7 || temp_des == "\r\n")
-                                {
-                                    Thread.Sleep(100);
-                                }
-                                else
-                                {
-                                    resutlt = "设置DNS失败";
-                                }
+                                resutlt = "设置DNS失败";
+                                continue;
+                            }
+                            command = "-c interface ip set dns name=\"" + networkInterfaceName +
+                                      "\" source=static addr=" + DNS.Trim() +
+                                      " register=PRIMARY";
+                            string temp_des = RunCmd(command);
+                            if (temp_des.Length == 7 || temp_des == "\r\n")
+                            {
+                                Thread.Sleep(100);
+                            }
+                            else
+                            {
+                                resutlt = "设置DNS失败";
                             }
                         }
                     }
