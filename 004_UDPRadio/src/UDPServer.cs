@@ -65,6 +65,7 @@ namespace UDPRadio
 
         public void UDPServerDispose()
         {
+            bRecieve = false;
             if (sock != null)
                 sock.Close();
             if (sockSend != null)
@@ -76,6 +77,8 @@ namespace UDPRadio
         //启动监听
         private void startSock()
         {
+            do
+            {
             try
             {
                 sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram,
@@ -111,11 +114,12 @@ namespace UDPRadio
             }
             catch (Exception ex)
             {
-                // Any exception, including one thrown because the socket was closed, restarts the
-                // listener by calling this method again, so every failure adds a stack frame and a
-                // new bound socket.
-                startSock();
+                // Any exception closes the current socket; the listener then restarts on a new
+                // socket unless UDPServerDispose has stopped it.
+                if (sock != null)
+                    sock.Close();
             }
+            } while (bRecieve);
         }
         //向目标端口广播信息
         public void sendUDP(String Msg)
