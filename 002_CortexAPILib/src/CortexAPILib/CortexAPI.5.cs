@@ -810,11 +810,14 @@ namespace CortexAPILib
             XmlDocument xdoc = new XmlDocument();
             xdoc.LoadXml(returnedMessage);
             XmlNodeList nodes = xdoc.GetElementsByTagName("ReturnCode");
-            // When ReturnCode is present, the AllAlarmCount value replaces rc. The method
-            // therefore returns the count itself, not a status, and a count of 0 equals SYS_OK.
-            // Without ReturnCode, rc stays SYS_OK.
+            // A nonzero ReturnCode is returned as it is. After a zero one the AllAlarmCount value
+            // replaces rc, so the method returns the count itself, not a status, and a count of 0
+            // equals SYS_OK. Without ReturnCode, rc stays SYS_OK.
             if (nodes.Count != 0)
             {
+                rc = Convert.ToInt32(nodes[0].InnerText);
+                if (rc != Definitions.ERROR_CODES.SYS_OK)
+                    return rc;
                 nodes = xdoc.GetElementsByTagName("AllAlarmCount");
                 rc = Convert.ToInt32(nodes[0].FirstChild.InnerText);
             }

@@ -631,12 +631,14 @@ namespace CortexAPILib
                 System.Xml.XmlDocument vrpAddDeviceResponse = new XmlDocument();
                 vrpAddDeviceResponse.XmlResolver = null;
                 vrpAddDeviceResponse.LoadXml(addDevxmlResponse);
-                // A ReturnCode element only decides whether the reply is read further. The value
-                // actually returned comes from the first AllAlarmCount element, so a reply with
-                // ReturnCode but no AllAlarmCount throws here instead of returning a code.
+                // A nonzero ReturnCode is returned as it is. After a zero one the value returned
+                // comes from the first AllAlarmCount element.
                 XmlNodeList vrpRetCodeNodeList = vrpAddDeviceResponse.GetElementsByTagName("ReturnCode");
                 if (vrpRetCodeNodeList.Count != 0)
                 {
+                    addDevreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].InnerText);
+                    if (addDevreturnCode != 0)
+                        return addDevreturnCode;
                     vrpRetCodeNodeList = vrpAddDeviceResponse.GetElementsByTagName("AllAlarmCount");
                     // FirstChild is the text node of AllAlarmCount. An empty element has no
                     // FirstChild and throws, and nothing in this method catches it.
@@ -698,6 +700,9 @@ namespace CortexAPILib
                 XmlNodeList vrpRetCodeNodeList = vrpAddChannelResponse.GetElementsByTagName("ReturnCode");
                 if (vrpRetCodeNodeList.Count != 0)
                 {
+                    addChannelreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].InnerText);
+                    if (addChannelreturnCode != 0)
+                        return addChannelreturnCode;
                     vrpRetCodeNodeList = vrpAddChannelResponse.GetElementsByTagName("AllAlarmCount");
                     addChannelreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
@@ -757,6 +762,9 @@ namespace CortexAPILib
                 XmlNodeList vrpRetCodeNodeList = vrpAddGroupResponse.GetElementsByTagName("ReturnCode");
                 if (vrpRetCodeNodeList.Count != 0)
                 {
+                    addGroupreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].InnerText);
+                    if (addGroupreturnCode != 0)
+                        return addGroupreturnCode;
                     vrpRetCodeNodeList = vrpAddGroupResponse.GetElementsByTagName("AllAlarmCount");
                     addGroupreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
@@ -816,6 +824,9 @@ namespace CortexAPILib
                 XmlNodeList vrpRetCodeNodeList = vrpAddUserChannelResponse.GetElementsByTagName("ReturnCode");
                 if (vrpRetCodeNodeList.Count != 0)
                 {
+                    addUserChannelreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].InnerText);
+                    if (addUserChannelreturnCode != 0)
+                        return addUserChannelreturnCode;
                     vrpRetCodeNodeList = vrpAddUserChannelResponse.GetElementsByTagName("AllAlarmCount");
                     addUserChannelreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
@@ -870,6 +881,9 @@ namespace CortexAPILib
                 XmlNodeList vrpRetCodeNodeList = vrpDeleteDeviceResponse.GetElementsByTagName("ReturnCode");
                 if (vrpRetCodeNodeList.Count != 0)
                 {
+                    returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].InnerText);
+                    if (returnCode != 0)
+                        return returnCode;
                     vrpRetCodeNodeList = vrpDeleteDeviceResponse.GetElementsByTagName("AllAlarmCount");
                     returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
@@ -921,6 +935,9 @@ namespace CortexAPILib
                 XmlNodeList vrpRetCodeNodeList = vrpDeleteChannelResponse.GetElementsByTagName("ReturnCode");
                 if (vrpRetCodeNodeList.Count != 0)
                 {
+                    returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].InnerText);
+                    if (returnCode != 0)
+                        return returnCode;
                     vrpRetCodeNodeList = vrpDeleteChannelResponse.GetElementsByTagName("AllAlarmCount");
                     returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
@@ -972,6 +989,9 @@ namespace CortexAPILib
                 XmlNodeList vrpRetCodeNodeList = vrpDeleteGroupResponse.GetElementsByTagName("ReturnCode");
                 if (vrpRetCodeNodeList.Count != 0)
                 {
+                    returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].InnerText);
+                    if (returnCode != 0)
+                        return returnCode;
                     vrpRetCodeNodeList = vrpDeleteGroupResponse.GetElementsByTagName("AllAlarmCount");
                     returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
@@ -1024,6 +1044,9 @@ namespace CortexAPILib
                 XmlNodeList vrpRetCodeNodeList = vrpSelectResponse.GetElementsByTagName("ReturnCode");
                 if (vrpRetCodeNodeList.Count != 0)
                 {
+                    returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].InnerText);
+                    if (returnCode != 0)
+                        return returnCode;
                     vrpRetCodeNodeList = vrpSelectResponse.GetElementsByTagName("AllAlarmCount");
                     returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
