@@ -964,6 +964,7 @@ namespace CortexAPILib
                     strXmlMSGToSend = Builder.ToXml();
                 }
                 MU.OutputDebugString("#2234 CortexApi.cs\\VideoSourceCommonFunction(),XML_COMMON_VIDEO_SOURCE_MSG \r" + strXmlMSGToSend);
+                strVideoSourceCommonResponse = "";
                 int sts = HandleCall(sessionID, strXmlMSGToSend, null, out outMsg, out bIms);
 
                 if (sts != 0)
@@ -977,8 +978,7 @@ namespace CortexAPILib
                 // Wait on response
                 for (int i = 0; i < (timeOutMillionSecond / 100); i++)
                 {
-                    // Any non-empty value ends the wait, including a reply left over from an
-                    // earlier call.
+                    // Any non-empty value ends the wait; the field was cleared before the send.
                     if (strVideoSourceCommonResponse != "")
                         break;
                     Thread.Sleep(100);
