@@ -86,6 +86,15 @@ public class CortexManagerProcess : IDisposable
     }
 
     /// <summary>
+    /// Ends the stand-in; the system closes its connections.
+    /// </summary>
+    public void Kill()
+    {
+        manager.Kill();
+        manager.WaitForExit(5000);
+    }
+
+    /// <summary>
     /// A line for the stand-in's standard input: a message it sends unasked.
     /// </summary>
     public void Command(string line)
@@ -209,6 +218,19 @@ public class CortexManagerSessionTests
             Assert.True(session.WaitForEvent("disconnect " + (int)enDisconnectReason.UserDisconnectRequest));
             Thread.Sleep(500);
             Assert.Equal((int)CrtxTypes.enAccessStatus.NotActive, session.Api.CrtxApiStop());
+        }
+    }
+
+    [Fact]
+    public void AManagerThatClosesTheConnectionLeavesTheApiUnconnected()
+    {
+        using (CortexViewerSession session = new CortexViewerSession())
+        {
+            session.Start();
+            session.Kill();
+            Thread.Sleep(1000);
+            ScannerDesc[] devices;
+            Assert.Equal(CrtxApiErrors.CantConnectToServer, session.Api.GetScannerDetails(out devices, -1));
         }
     }
 }

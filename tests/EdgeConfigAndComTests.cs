@@ -37,7 +37,7 @@ public class EdgeConfigAndComTests
         const string feeds = "<Feed><ID>1</ID><UseVideoOverIP>1</UseVideoOverIP><URL>rtsp://127.0.0.2/1</URL><MaxWaitForRtcpSync>3</MaxWaitForRtcpSync></Feed>"
             + "<Feed><ID>2</ID><UseVideoOverIP>0</UseVideoOverIP></Feed>"
             + "<MetaDataTrx><isServer>1</isServer><NumOfChannels>1</NumOfChannels><Channel><IP>127.0.0.3</IP><Port>5000</Port><isEnabled>1</isEnabled></Channel></MetaDataTrx>"
-            + "<VS_RTCP>1</VS_RTCP>";
+            + "<VS_RTCP>1</VS_RTCP><DAL>0</DAL>";
         var config = (TriggerEdgeDeviceConfigurationVer4_3)Create(DeviceXml("4_3_1", false, feeds));
 
         Assert.Equal("4_3_1", config.Version);
@@ -46,6 +46,7 @@ public class EdgeConfigAndComTests
         Assert.Equal("WAN", config[TriggerEdgeDeviceConfigurationLegacy.NetworkType]);
         Assert.Equal("1", config[TriggerEdgeDeviceConfigurationVer4_2.UseSNTPServer]);
         Assert.Equal("1", config[TriggerEdgeDeviceConfigurationVer4_3.VS_RTCP]);
+        Assert.Equal("0", config[TriggerEdgeDeviceConfigurationLegacy.DisableAutoLearning]);
         Assert.Contains(TriggerEdgeDeviceConfigurationVer4_3.VS_RTCP, config.GetSupportedKeys(null));
         Assert.Equal(new[] { "1", "2" }, config.FeedPropertyBag.Select(f => f[TriggerEdgeDeviceConfigurationVer4_2.FeedID]));
         Assert.Equal("rtsp://127.0.0.2/1", config.FeedPropertyBag[0][TriggerEdgeDeviceConfigurationVer4_2.URL]);

@@ -260,21 +260,23 @@ public class EvnoBexTests : IDisposable
     [Fact]
     public void BitmapHelpers()
     {
-        using (var bitmap = new Bitmap(8, 4, PixelFormat.Format24bppRgb))
+        // A width of 10 pads each row of both bitmaps to a multiple of four bytes.
+        foreach (int width in new[] { 8, 10 })
+        using (var bitmap = new Bitmap(width, 4, PixelFormat.Format24bppRgb))
         {
-            for (int x = 0; x < 8; x++)
+            for (int x = 0; x < width; x++)
                 for (int y = 0; y < 4; y++)
-                    bitmap.SetPixel(x, y, x < 4 ? Color.FromArgb(200, 100, 0) : Color.FromArgb(0, 40, 80));
+                    bitmap.SetPixel(x, y, x < width / 2 ? Color.FromArgb(200, 100, 0) : Color.FromArgb(0, 40, 80));
             bitmap.SetPixel(0, 0, Color.FromArgb(0, 0, 0));
             Assert.True(GU.FlipRB(bitmap));
             Assert.Equal(Color.FromArgb(0, 100, 200).ToArgb(), bitmap.GetPixel(1, 1).ToArgb());
 
             Bitmap half = bitmap;
             GU.CIF2QCIF(ref half);
-            Assert.Equal(new Size(4, 2), half.Size);
+            Assert.Equal(new Size(width / 2, 2), half.Size);
             Assert.Equal(Color.FromArgb(0, 75, 150).ToArgb(), half.GetPixel(0, 0).ToArgb());
             Assert.Equal(Color.FromArgb(0, 100, 200).ToArgb(), half.GetPixel(1, 1).ToArgb());
-            Assert.Equal(Color.FromArgb(80, 40, 0).ToArgb(), half.GetPixel(3, 1).ToArgb());
+            Assert.Equal(Color.FromArgb(80, 40, 0).ToArgb(), half.GetPixel(width / 2 - 1, 1).ToArgb());
             half.Dispose();
         }
     }

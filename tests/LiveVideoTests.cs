@@ -425,9 +425,19 @@ public class LiveVideoTests : IDisposable
         while ((int)written.GetValue(RecordingFeed.Instance) < 10 && watch.ElapsedMilliseconds < 15000)
             Thread.Sleep(50);
         RecordingFeed.Instance.Stop();
-        WaitUntilRecordingEnds(file + ".mm4", 5000);
+        // A new recording at once, while the writer of the last one may still run, keeps its frames.
+        Assert.True(RecordingFeed.Instance.PrepareForRecording(Scanner, Feed));
+        int trailer = System.Runtime.InteropServices.Marshal.SizeOf(typeof(ManagedFrameHeader));
+        foreach (byte[] frame in sent)
+            RecordingFeed.Instance.AddFrame(Scanner, Feed, frame.Concat(new byte[trailer]).ToArray(), 0, frame.Length + trailer, Height, Width, true);
+        watch.Restart();
+        while ((int)written.GetValue(RecordingFeed.Instance) < sent.Count && watch.ElapsedMilliseconds < 15000)
+            Thread.Sleep(50);
+        RecordingFeed.Instance.Stop();
+        WaitUntilRecordingEnds(file + ".mm4.mm4", 5000);
         // MPEG-4 frames make an .mm4 file.
         CheckRecording(file + ".mm4", sent, 10);
+        CheckRecording(file + ".mm4.mm4", sent, sent.Count);
     }
 
     [Fact]
