@@ -16,7 +16,7 @@ using LorbeDex;
 using Microsoft.Win32;
 using Xunit;
 
-// Part 002, issue 7: alarms, the JPB download, OCScanner uploads, rule files (through the manager
+// Part 002: alarms, the JPB download, OCScanner uploads, rule files (through the manager
 // and direct to an edge device) and maps, against the stand-ins of stubs/ (CortexManager,
 // EdgeDevice, AVCDownloader), each started on 127.0.0.1 from a copy of its data file.
 

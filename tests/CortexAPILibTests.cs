@@ -7,7 +7,7 @@ using ManagedCqueue;
 using Microsoft.Win32;
 using Xunit;
 
-// Part 002, issue 5 (the compile and the joins): a viewer's CortexAPI made from the registry, and
+// Part 002: a viewer's CortexAPI made from the registry, and
 // the rules the added pieces carry (XmlBuilder's escaping and nesting, a frame queue slot).
 [Collection("MateRegistry")]
 public class CortexAPILibCompileTests : IDisposable

@@ -10,7 +10,7 @@ using LorbeDex;
 using Microsoft.Win32;
 using Xunit;
 
-// Part 002, issue 6: a viewer's CortexAPI against the manager stand-in (stubs/CortexManager), which
+// Part 002: a viewer's CortexAPI against the manager stand-in (stubs/CortexManager), which
 // each fixture starts on 127.0.0.1 at the port the client computes from the registry.
 
 /// <summary>
@@ -183,7 +183,7 @@ public class StartedViewer : CortexViewerSession
 }
 
 /// <summary>
-/// Jobs 1 and the disconnect rules, each with a session of its own.
+/// Connecting, keeping alive and stopping, and the disconnect rules, each with a session of its own.
 /// </summary>
 [Collection("MateRegistry")]
 public class CortexManagerSessionTests
@@ -236,7 +236,7 @@ public class CortexManagerSessionTests
 }
 
 /// <summary>
-/// Jobs 2 to 8 through one viewer session, then the rules they rest on.
+/// The other jobs through one viewer session, then the rules they rest on.
 /// </summary>
 [Collection("MateRegistry")]
 public class CortexManagerJobTests : IClassFixture<StartedViewer>

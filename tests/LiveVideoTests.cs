@@ -15,7 +15,7 @@ using Mpeg4Tools;
 using MvsIp;
 using Xunit;
 
-// Part 002, issue 8: live video pushed by a device and over RTSP, MPEG-4 decoding, recording and
+// Part 002: live video pushed by a device and over RTSP, MPEG-4 decoding, recording and
 // two-way audio, each through CortexAPI as a viewer uses it, with the stand-ins of stubs/.
 [Collection("MateRegistry")]
 public class LiveVideoTests : IDisposable
