@@ -258,7 +258,7 @@ namespace CortexAPILib
             catch (Exception e)
             {
                 MU.OutputDebugString("ResetCounter: exception: " + e.Message, e);
-                return 27;
+                return MU.API_ERR_WRONG_XML_FORMAT;
             }
 
             return returnCode;
@@ -323,7 +323,7 @@ namespace CortexAPILib
             catch (Exception e)
             {
                 MU.OutputDebugString("ResetCounter: exception: " + e.Message, e);
-                return 27;
+                return MU.API_ERR_WRONG_XML_FORMAT;
             }
 
             return returnCode;
@@ -388,7 +388,7 @@ namespace CortexAPILib
             catch (Exception e)
             {
                 MU.OutputDebugString("ResetCounter: exception: " + e.Message, e);
-                return 27;
+                return MU.API_ERR_WRONG_XML_FORMAT;
             }
 
             return returnCode;

@@ -93,7 +93,7 @@ namespace CortexAPILib
             scannersList = null;
             if (!mComm.IsConnected)
             {
-                return 21;
+                return MU.API_ERR_DISCONNECTED;
             }
             MU.OutputDebugString("CortexAPI - GetSUADetails\n");
 
@@ -394,7 +394,7 @@ namespace CortexAPILib
             catch (Exception e)
             {
                 string s = e.Message;
-                return 28;
+                return MU.API_ERR_WRONG_MSF_FORMAT;
             }
 
             XmlNodeList l = xmlDoc.GetElementsByTagName("GetMSFMsg");
@@ -463,7 +463,7 @@ namespace CortexAPILib
             {                
                 string s = e.Message;              
                 MU.OutputDebugString("CortexAPI - SetMSF - illegal MSF, wrong XML format",e);
-                return 28;
+                return MU.API_ERR_WRONG_MSF_FORMAT;
             }
 
             // The session ID is registered only after the XML has parsed, so a malformed buffer
@@ -482,7 +482,7 @@ namespace CortexAPILib
                 l = xmlDoc.GetElementsByTagName("MSFMsg");
                 if ( l.Count == 0)
                 {
-                    return 28;
+                    return MU.API_ERR_WRONG_MSF_FORMAT;
                 }
                 XmlElement SessionIDElement = xmlDoc.CreateElement("SessionID");
                 SessionIDElement.InnerText = sessionID.ToString();
@@ -527,7 +527,7 @@ namespace CortexAPILib
             if ("" == outMsg)
             {
                 MU.OutputDebugString("CortexAPI - SetMSF - wrong ack formt - " + outMsg);                
-                return 17;
+                return MU.API_ERR_INTERNAL_TYPE_CONVERSION_FAILED;
             }
             // Throws if the ReturnCode text is not numeric.
             return Convert.ToInt32(outMsg);
@@ -557,7 +557,7 @@ namespace CortexAPILib
             catch (Exception e)
             {
                 string s = e.Message;
-                return 28;
+                return MU.API_ERR_WRONG_MSF_FORMAT;
             }
 
             XmlNodeList l = xmlDoc.GetElementsByTagName("DeleteMsfMsg");
@@ -590,7 +590,7 @@ namespace CortexAPILib
             catch (Exception e)
             {
                 MU.OutputDebugString("CortexAPI - deleteMSF: illegal return XML from manager - " + e.Message,e);
-                return 18;
+                return MU.API_ERR_OPPERATION_FAILED;
             }
 
             return sts;
@@ -619,7 +619,7 @@ namespace CortexAPILib
             catch (Exception e)
             {
                 string s = e.Message;
-                return 28;
+                return MU.API_ERR_WRONG_MSF_FORMAT;
             }
 
             XmlNodeList l = xmlDoc.GetElementsByTagName("DeleteAllMsfMsg");
@@ -645,7 +645,7 @@ namespace CortexAPILib
             catch (Exception e)
             {
                 MU.OutputDebugString("CortexAPI - DeleteAllMSFsForPreset: illegal return XML from manager - " + e.Message, e);
-                return 18;
+                return MU.API_ERR_OPPERATION_FAILED;
             }
 
             return sts;
@@ -698,7 +698,7 @@ namespace CortexAPILib
             catch (Exception e)
             {
                 MU.OutputDebugString("CortexAPI - RenameMSF: illegal return XML from manager - " + e.Message,e);
-                return 18;
+                return MU.API_ERR_OPPERATION_FAILED;
             }
 
             return sts;
@@ -923,7 +923,7 @@ namespace CortexAPILib
             catch (Exception e)
             {
                 MU.OutputDebugString("CortexAPI - DeactivateMSF: illegal return XML from manager - " + e.Message,e);
-                return 18;
+                return MU.API_ERR_OPPERATION_FAILED;
             }
 
             return sts;

@@ -124,7 +124,7 @@ namespace CortexAPILib
                 // Any parse failure discards all alarms already read; retAlarms then holds a
                 // partly filled array and the method returns 27.
                 MU.OutputDebugString("QueryForAlarm: exception: " + e.Message, e);
-                return 27;
+                return MU.API_ERR_WRONG_XML_FORMAT;
             }
             return 0;
         }
@@ -201,7 +201,7 @@ namespace CortexAPILib
 			catch (Exception e)
             {
                 MU.OutputDebugString("CortexAPI - MultiPreset: exception: " + e.Message, e);
-                return 27;
+                return MU.API_ERR_WRONG_XML_FORMAT;
             }
             return retCode;
         }
@@ -246,7 +246,7 @@ namespace CortexAPILib
 			catch (Exception e)
             {
                 MU.OutputDebugString("CortexAPI - MultiPresetReset: exception: " + e.Message, e);
-                return 27;
+                return MU.API_ERR_WRONG_XML_FORMAT;
             }
             return retCode;
         }
@@ -296,7 +296,7 @@ namespace CortexAPILib
 			catch (Exception e)
             {
                 MU.OutputDebugString("CortexAPI - SetFeedProperty: exception: " + e.Message, e);
-                return 27;
+                return MU.API_ERR_WRONG_XML_FORMAT;
             }
             return retCode;
         }
@@ -360,7 +360,7 @@ namespace CortexAPILib
 			catch (Exception e)
             {
                 MU.OutputDebugString("ResetCounter: exception: " + e.Message, e);
-                return 27;
+                return MU.API_ERR_WRONG_XML_FORMAT;
             }
             return retCode;
         }
@@ -646,7 +646,7 @@ namespace CortexAPILib
                 {
                     // The log text names ResetCounter even though this is StartCruiseInterval.
                     MU.OutputDebugString("ResetCounter: exception: " + e.Message, e);
-                    return 27;
+                    return MU.API_ERR_WRONG_XML_FORMAT;
                 }
                 return retCode;
 
@@ -708,7 +708,7 @@ namespace CortexAPILib
                 catch (Exception e)
                 {
                     MU.OutputDebugString("ResetCounter: exception: " + e.Message, e);
-                    return 27;
+                    return MU.API_ERR_WRONG_XML_FORMAT;
                 }
                 return retCode;
 
@@ -757,7 +757,7 @@ namespace CortexAPILib
                 {
                     MU.OutputDebugString("AcknowledgeAlarm - missing return code");
                     // A reply with no ReturnCode is reported as 17.
-                    return 17;
+                    return MU.API_ERR_INTERNAL_TYPE_CONVERSION_FAILED;
                 }
                 retCode = Convert.ToInt32(tempNodeLst[0].FirstChild.InnerText.Trim());
                 MU.OutputDebugString("AcknowledgeAlarm - return code " + MU.StrError(retCode));
@@ -807,13 +807,13 @@ namespace CortexAPILib
             if (xmlString == null || xmlString.Length == 0)
             {
                 MU.OutputDebugString("GetMSF found no MSFs");
-                return 29;
+                return MU.API_ERR_FILE_NOT_FOUND;
             }
 
             if (jpg == null)
             {
                 MU.OutputDebugString("GetMAP found no jpg");
-                return 29;
+                return MU.API_ERR_FILE_NOT_FOUND;
             }
 
             XmlDocument xml = new XmlDocument();
@@ -826,7 +826,7 @@ namespace CortexAPILib
             {
                 string s = e.Message;
                 // Malformed reply XML is reported as 28.
-                return 28;
+                return MU.API_ERR_WRONG_MSF_FORMAT;
             }
             XmlNodeList nodeList = xml.GetElementsByTagName("ReturnCode");
             if (nodeList.Count != 0)
@@ -922,7 +922,7 @@ namespace CortexAPILib
             {
                 string s = e.Message;
                 MU.OutputDebugString("SetMAP - illegal MapXml, wrong XML format - " + e.Message, e);
-                return 27;
+                return MU.API_ERR_WRONG_XML_FORMAT;
             }
             // The session is allocated only after the map XML parses, so bad XML does not register
             // a call.
@@ -942,7 +942,7 @@ namespace CortexAPILib
                 {
                     // Without a SetMapDataMsg element there is nowhere to insert the tag, and the
                     // map is rejected with 28.
-                    return 28;
+                    return MU.API_ERR_WRONG_MSF_FORMAT;
                 }
                 XmlElement sessionElement = xml.CreateElement("SessionID");
                 sessionElement.InnerText = session.ToString();
@@ -961,7 +961,7 @@ namespace CortexAPILib
                 nodeList = xml.GetElementsByTagName("SetMapDataMsg");
                 if (nodeList.Count == 0)
                 {
-                     return 28;
+                     return MU.API_ERR_WRONG_MSF_FORMAT;
                 }
                 XmlElement sessionElement = xml.CreateElement("MapName");
                 sessionElement.InnerText = mapName;
@@ -1008,7 +1008,7 @@ namespace CortexAPILib
             if ("" == result)
             {
                 MU.OutputDebugString("SetMap - wrong ack formt - " + result);
-                return 18;
+                return MU.API_ERR_OPPERATION_FAILED;
             }
             // The server's ReturnCode is passed through as the result of the method.
             return (Convert.ToInt32(result));
@@ -1055,7 +1055,7 @@ namespace CortexAPILib
             catch (Exception e)
             {
                 MU.OutputDebugString("DeleteMap - " + e.Message, e);
-                return 28;
+                return MU.API_ERR_WRONG_MSF_FORMAT;
             }
             // parse the reply                  
             XmlNodeList nodeList = xml.GetElementsByTagName("ReturnCode");

@@ -661,7 +661,7 @@ namespace CortexAPILib
             {
                 MU.OutputDebugString("CortexAPI - StopLiveVideo exception - " + e.Message, e);
             }
-            return 18;
+            return MU.API_ERR_OPPERATION_FAILED;
         }
 
         /// <summary>
@@ -740,7 +740,7 @@ namespace CortexAPILib
             {
                 MU.OutputDebugString("CortexAPI - StopLiveVideo exception - " + e.Message, e);
             }
-            return 18;
+            return MU.API_ERR_OPPERATION_FAILED;
 
         }
 
@@ -810,7 +810,7 @@ namespace CortexAPILib
             {
                 MU.OutputDebugString("CortexAPI - StopLiveVideo exception - " + e.Message, e);
             }
-            return 18;
+            return MU.API_ERR_OPPERATION_FAILED;
 
         }
 
