@@ -162,14 +162,7 @@ namespace EdgeDeviceConnection
 
                 // Zero matching nodes gives an empty array, so reloading a document without
                 // feeds does not keep the feeds from an earlier load.
-                if (nodeList.Count > 0)
-                {
-                    m_feedsPropetyBag = new IPropertyBag[nodeList.Count];
-                }
-                else
-                {
-                    m_feedsPropetyBag = new IPropertyBag[0];
-                }
+                m_feedsPropetyBag = new IPropertyBag[nodeList.Count];
 
                 // Feed order follows document order. Each bag holds exactly four keys, and a
                 // missing child element yields the helper's value for a null node.
@@ -396,14 +389,7 @@ namespace EdgeDeviceConnection
 
                 // Gives an empty channel array when the document has no channels, just as with
                 // feeds.
-                if (nodeList.Count > 0)
-                {
-                    m_MetaDataPropetyBag = new IPropertyBag[nodeList.Count];
-                }
-                else
-                {
-                    m_MetaDataPropetyBag = new IPropertyBag[0];
-                }
+                m_MetaDataPropetyBag = new IPropertyBag[nodeList.Count];
 
                 // Each bag keys its values by the MetaDataSender* names, taken from the channel's
                 // IP, Port and isEnabled children.
