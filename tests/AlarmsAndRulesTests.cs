@@ -313,6 +313,7 @@ public class AlarmsAndRulesTests : IClassFixture<ManagerFixture>
         Assert.Equal(0, api.SendOCScannerOCFaceAlarm(Xml("<FaceSpotMsg><CustomerNumber>101</CustomerNumber><FeedNumber>1</FeedNumber>" +
             "<PersonName>Visitor 3</PersonName></FaceSpotMsg>"), new byte[] { 5 }));
         Assert.Contains("Visitor 3", StandIn.Wait(() => face));
+        Assert.Equal(MU.API_ERR_OPPERATION_FAILED, api.SendOCScannerOCFaceAlarm(Xml("<AlarmEventStartMsg><CustomerNumber>101</CustomerNumber></AlarmEventStartMsg>"), null));
 
         AlarmData[] alarms;
         Assert.Equal(0, api.QueryForAlarm(out alarms, new[] { "CROWD" }, 101, 2, DateTime.MinValue, DateTime.MaxValue));
@@ -526,6 +527,21 @@ public class DirectEdgeDeviceTests : IDisposable
                 connector.Stop();
             }
         }
+    }
+
+    // Rule files kept on disk: a corrupt one is deleted, one that is locked now is kept.
+    [Fact]
+    public void StoredRuleFilesOfAFeed()
+    {
+        string feed = Path.Combine(dir, "Msf", "5", "2");
+        Directory.CreateDirectory(feed);
+        File.WriteAllText(Path.Combine(feed, "Bad.msf"), "<MSFMsg>");
+        File.WriteAllText(Path.Combine(feed, "Gate.msf"), "<MSFMsg><MsfID>7</MsfID><FeedID><FeedNumber>2</FeedNumber></FeedID><MSF><MSFName>" +
+            StandIn.Hex("Gate.msf") + "</MSFName><Enabled>Yes</Enabled></MSF></MSFMsg>");
+        using (new FileStream(Path.Combine(feed, "Gate.msf"), FileMode.Open, FileAccess.Read, FileShare.None))
+            Assert.Empty(MsfInfo.FromCustomerFeed(5, 2, 0, dir + "/", new MU.Logger()));
+        Assert.False(File.Exists(Path.Combine(feed, "Bad.msf")));
+        Assert.Equal("Gate.msf", MsfInfo.FromCustomerFeed(5, 2, 0, dir + "/", new MU.Logger()).Single().Name);
     }
 
     [Fact]

@@ -231,6 +231,18 @@ public class CortexManagerSessionTests
             Thread.Sleep(1000);
             ScannerDesc[] devices;
             Assert.Equal(CrtxApiErrors.CantConnectToServer, session.Api.GetScannerDetails(out devices, -1));
+            Assert.Equal(-1, session.Api.UserLogin("admin", "admin"));
+        }
+    }
+
+    [Fact]
+    public void TheManagerMovesToAHostName()
+    {
+        using (CortexViewerSession session = new CortexViewerSession())
+        {
+            session.Start();
+            Assert.Equal("localhost", session.Api.SetManagerIp("localhost", MU.REG_MANAGER_IP));
+            Assert.True(session.WaitForEvent("connect Connection approved", 2));
         }
     }
 }

@@ -151,6 +151,27 @@ public class EvnoBexTests : IDisposable
         Assert.Equal(text.Length, MU.GetMsgLength(hdr));
         Assert.Equal(4, MU.GetMsgType(hdr));
         Assert.Equal("<GetFeeds/>".Length, MU.GetBinaryOffset(hdr));
+
+        byte[] number = new byte[9];
+        BitConverter.GetBytes(-2.5).CopyTo(number, 1);
+        Assert.Equal(-2.5, MU.Buffer2double(number, 1));
+
+        // The start-picture request reaches the other end as well-formed XML.
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var client = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+        client.Connect(listener.LocalEndpoint);
+        using (var server = listener.AcceptSocket())
+        {
+            MU.SendClientMessage(MU.START_SEND_PICTURE, 3, ref client);
+            byte[] request = new byte[1024];
+            int length = server.Receive(request);
+            var sent = new System.Xml.XmlDocument();
+            sent.LoadXml(Encoding.ASCII.GetString(request, MU.HEADER_SIZE, length - MU.HEADER_SIZE));
+            Assert.Equal("3", sent.DocumentElement["FeedNu"].InnerText.Trim());
+        }
+        client.Close();
+        listener.Stop();
     }
 
     [Fact]
@@ -207,6 +228,7 @@ public class EvnoBexTests : IDisposable
         Assert.True(MU.IsSameSubnet("10.1.2.3", "10.1.9.9", "255.255.0.0"));
         Assert.False(MU.IsSameSubnet("10.1.2.3", "10.1.9.9", "255.255.255.0"));
         Assert.True(MU.IsSameSubnet("10.1.2.3", "", "255.255.255.0"));
+        Assert.Equal("127.0.0.1", MU.GetHostIP("127.0.0.1"));
     }
 
     [Fact]

@@ -378,11 +378,12 @@ public class LiveVideoTests : IDisposable
         int trailer = System.Runtime.InteropServices.Marshal.SizeOf(typeof(ManagedFrameHeader));
         using (BinaryReader reader = new BinaryReader(File.OpenRead(jpb)))
         {
-            Assert.Equal(40, reader.ReadInt32());
+            int headerLength = reader.ReadInt32();
             Assert.Equal("JPB FILE Ver 1.2\0", System.Text.Encoding.ASCII.GetString(reader.ReadBytes(17)));
             Assert.Equal(Height, reader.ReadInt32());
             Assert.Equal(Width, reader.ReadInt32());
             reader.ReadBytes(16);
+            Assert.Equal(headerLength, reader.BaseStream.Position);
             for (int n = -1; n < frameCount; n++)
             {
                 int length = sent[Math.Max(n, 0) % sent.Count].Length + trailer;

@@ -19,6 +19,9 @@ public class PartsCatalogueTests
         Assert.NotEmpty(list[0].VerificationTypeList);
         foreach (var module in new[] { "exchange", "extendone", "RulesManager", "SUA", "VCAPlayer", "VCAViewer", "VideoSource", "VideoSource2" })
             Assert.NotNull(GetConfigInfo.GetConfigByDirName(module, "{}"));
+        // The validation server's setting holds an address with its port, not an integer.
+        var server = GetConfigInfo.GetConfigByDirName("VCAViewer", "{\"ValidaManagerProc\":\"10.1.2.3:8000\"}").Single();
+        Assert.DoesNotContain(VerificationType.VerifyInt, server.VerificationTypeList);
     }
 
     [Fact]

@@ -319,9 +319,8 @@ namespace 设备查找工具
                     break;
                 case ValidaManagerProc:
                     VerificationTypeList.Add(VerificationType.IsNotNull);
-                    // Accepts only an integer, even though the setting's description speaks of an
-                    // address and port.
-                    VerificationTypeList.Add(VerificationType.VerifyInt);
+                    // An address with its port: no check of a single format fits it.
+                    VerificationTypeList.Add(VerificationType.NotVerified);
                     break;
                 case VRPEndPoint:
                     VerificationTypeList.Add(VerificationType.IsNotNull);

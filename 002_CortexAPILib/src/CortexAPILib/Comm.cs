@@ -867,8 +867,8 @@ namespace CortexAPILib
         }
 
         /// <summary>
-        /// This returns 5 if the name cannot be resolved. The endpoint then needs a dotted IPv4
-        /// string, because IPAddress.Parse throws on a hostname, and that exception is not caught.
+        /// This returns 5 if the name cannot be resolved. A host name is kept as its address, as
+        /// GetCommRegParams does, because the endpoint needs a dotted IPv4 string.
         /// </summary>
         public int SetServerIP(string ip)
         {
@@ -884,7 +884,7 @@ namespace CortexAPILib
             }
 
             // Close the socket and setup everything to reconnect to the new server
-            mManagerIP = ip;
+            mManagerIP = ValidateIPAddress(ip) ? ip : GetIpByHostName(ip);
             mManagerEndPoint = new IPEndPoint(IPAddress.Parse(mManagerIP), mManagerPort);
 
             // The new socket is installed before the old one is closed, so concurrent users never

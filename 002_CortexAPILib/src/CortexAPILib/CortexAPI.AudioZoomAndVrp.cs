@@ -632,7 +632,7 @@ namespace CortexAPILib
                 vrpAddDeviceResponse.XmlResolver = null;
                 vrpAddDeviceResponse.LoadXml(addDevxmlResponse);
                 // A nonzero ReturnCode is returned as it is. After a zero one the value returned
-                // comes from the first AllAlarmCount element.
+                // comes from the first AllAlarmCount element, when the reply has one.
                 XmlNodeList vrpRetCodeNodeList = vrpAddDeviceResponse.GetElementsByTagName("ReturnCode");
                 if (vrpRetCodeNodeList.Count != 0)
                 {
@@ -642,7 +642,8 @@ namespace CortexAPILib
                     vrpRetCodeNodeList = vrpAddDeviceResponse.GetElementsByTagName("AllAlarmCount");
                     // FirstChild is the text node of AllAlarmCount. An empty element has no
                     // FirstChild and throws, and nothing in this method catches it.
-                    addDevreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
+                    if (vrpRetCodeNodeList.Count != 0)
+                        addDevreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
             }
 
@@ -704,7 +705,8 @@ namespace CortexAPILib
                     if (addChannelreturnCode != 0)
                         return addChannelreturnCode;
                     vrpRetCodeNodeList = vrpAddChannelResponse.GetElementsByTagName("AllAlarmCount");
-                    addChannelreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
+                    if (vrpRetCodeNodeList.Count != 0)
+                        addChannelreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
             }
 
@@ -766,7 +768,8 @@ namespace CortexAPILib
                     if (addGroupreturnCode != 0)
                         return addGroupreturnCode;
                     vrpRetCodeNodeList = vrpAddGroupResponse.GetElementsByTagName("AllAlarmCount");
-                    addGroupreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
+                    if (vrpRetCodeNodeList.Count != 0)
+                        addGroupreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
             }
 
@@ -828,7 +831,8 @@ namespace CortexAPILib
                     if (addUserChannelreturnCode != 0)
                         return addUserChannelreturnCode;
                     vrpRetCodeNodeList = vrpAddUserChannelResponse.GetElementsByTagName("AllAlarmCount");
-                    addUserChannelreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
+                    if (vrpRetCodeNodeList.Count != 0)
+                        addUserChannelreturnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
             }
 
@@ -850,7 +854,7 @@ namespace CortexAPILib
             string xml;
             MU.OutputDebugString("CrtexAPI - DeleteDeviceToVRP started");
             // Every VRP delete and select below decodes its reply as the add methods do:
-            // AllAlarmCount becomes the result when ReturnCode is present, otherwise 0.
+            // a nonzero ReturnCode is the result, after a zero one AllAlarmCount when present.
             int callID = this.AddCallToPrimaryThread((int)enCallType.DeliteDeviceToVRP);
             using (var builder = new XmlBuilder())
             {
@@ -885,7 +889,8 @@ namespace CortexAPILib
                     if (returnCode != 0)
                         return returnCode;
                     vrpRetCodeNodeList = vrpDeleteDeviceResponse.GetElementsByTagName("AllAlarmCount");
-                    returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
+                    if (vrpRetCodeNodeList.Count != 0)
+                        returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
             }
 
@@ -939,7 +944,8 @@ namespace CortexAPILib
                     if (returnCode != 0)
                         return returnCode;
                     vrpRetCodeNodeList = vrpDeleteChannelResponse.GetElementsByTagName("AllAlarmCount");
-                    returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
+                    if (vrpRetCodeNodeList.Count != 0)
+                        returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
             }
 
@@ -993,7 +999,8 @@ namespace CortexAPILib
                     if (returnCode != 0)
                         return returnCode;
                     vrpRetCodeNodeList = vrpDeleteGroupResponse.GetElementsByTagName("AllAlarmCount");
-                    returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
+                    if (vrpRetCodeNodeList.Count != 0)
+                        returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
             }
 
@@ -1048,7 +1055,8 @@ namespace CortexAPILib
                     if (returnCode != 0)
                         return returnCode;
                     vrpRetCodeNodeList = vrpSelectResponse.GetElementsByTagName("AllAlarmCount");
-                    returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
+                    if (vrpRetCodeNodeList.Count != 0)
+                        returnCode = Convert.ToInt32(vrpRetCodeNodeList[0].FirstChild.InnerText);
                 }
             }
 

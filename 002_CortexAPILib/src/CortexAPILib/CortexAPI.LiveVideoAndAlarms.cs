@@ -812,14 +812,15 @@ namespace CortexAPILib
             XmlNodeList nodes = xdoc.GetElementsByTagName("ReturnCode");
             // A nonzero ReturnCode is returned as it is. After a zero one the AllAlarmCount value
             // replaces rc, so the method returns the count itself, not a status, and a count of 0
-            // equals SYS_OK. Without ReturnCode, rc stays SYS_OK.
+            // equals SYS_OK. Without ReturnCode or AllAlarmCount, rc stays SYS_OK.
             if (nodes.Count != 0)
             {
                 rc = Convert.ToInt32(nodes[0].InnerText);
                 if (rc != Definitions.ERROR_CODES.SYS_OK)
                     return rc;
                 nodes = xdoc.GetElementsByTagName("AllAlarmCount");
-                rc = Convert.ToInt32(nodes[0].FirstChild.InnerText);
+                if (nodes.Count != 0)
+                    rc = Convert.ToInt32(nodes[0].FirstChild.InnerText);
             }
             // -1 is treated as the failure value for the count.
             if (rc != -1)

@@ -839,7 +839,7 @@ namespace CortexAPILib
 
         /// <summary>
         /// Returns the trimmed AlarmType values of the first MSF whose Enabled is exactly "Yes".
-        /// The result is empty when none is enabled. LoadXml throws if a fetch leaves strMsf empty.
+        /// The result is empty when none is enabled. An MSF that cannot be fetched is passed over.
         /// </summary>
         public string[] GetActiveRuleType(int scannerID, int feedID)
         {
@@ -853,7 +853,8 @@ namespace CortexAPILib
             foreach (string item in list)
             {
                 string strMsf = "";
-                GetMSF(scannerID, feedID, item, out strMsf);
+                if (GetMSF(scannerID, feedID, item, out strMsf) != 0 || strMsf == "")
+                    continue;
 
                 XmlDocument xmlAlarm = new XmlDocument();
                 xmlAlarm.LoadXml(strMsf);

@@ -559,9 +559,8 @@ namespace CortexAPILib
             if (retCode != 0)
             {
                 MU.OutputDebugString("CortexAPI UserLogin - failed return code " + retCode.ToString());
-                // On a transport failure the return is the error code, while later paths return a
-                // user id; callers cannot always tell the two apart.
-                return retCode;
+                // The result is a user id, so a transport failure gives -1 like a rejected login.
+                return -1;
             }
 
             XmlDocument xml = new XmlDocument();
@@ -590,8 +589,8 @@ namespace CortexAPILib
                 MU.OutputDebugString("CortexAPI UserLogin - failed return code " + retCode.ToString());
             }
             // The user id is returned instead of retCode, so a server-side failure code is only
-            // written to the debug log.
-            return userid;
+            // written to the debug log, and the result is -1.
+            return retCode == 0 ? userid : -1;
         }
 
         ///<summary>

@@ -285,8 +285,8 @@ namespace MvsIp
 		{
 			checked
 			{
-				// 8 + 16 + 16 = 40, the value written as the header length.
-				int len = 8 /*header len + file len*/ + JPBMAGICSTRING.Length /*JPBMAGICSTRING len*/ + 16 /* for 4 more 32bits ints (headerSizeOrg,version,frameTime,flags) */;
+				// 4 + 17 + 8 + 16 = 45, every byte written here: the first frame starts there.
+				int len = 4 /*header len*/ + JPBMAGICSTRING.Length + 1 /*JPBMAGICSTRING and its end*/ + 8 /*height + width*/ + 16 /* for 4 more 32bits ints (headerSizeOrg,version,frameTime,flags) */;
 				bw.Write(len);
 				byte[] b = System.Text.Encoding.ASCII.GetBytes(JPBMAGICSTRING);
 				bw.Write(b, 0, b.Length);

@@ -1993,11 +1993,10 @@ namespace LorbeDex
                 switch (iMsg)
                 {
                     case START_SEND_PICTURE:
-                        // The closing tag uses a backslash ("<\FeedNu>"), and the request XML is
-                        // built as a bare string with no XML header.
+                        // The request XML is built as a bare string with no XML header.
                         strMsg = @"<JpegRequest>" + "\n" + "<FeedNu>" + "\n" +
                                  iData.ToString() + "\n" +
-                                 @"<\FeedNu>" + "\n" +
+                                 @"</FeedNu>" + "\n" +
                                  @" </JpegRequest>";
 
                         iMsg = MU.XML_MESSAGE; ;
@@ -2713,13 +2712,12 @@ namespace LorbeDex
 
         public static double Buffer2double(byte[] buff, int pos)
         {
-            double val = 0;
+            long val = 0;
             for (int i = 0; i < 8; i++)
             {
-                val += ((buff[pos + i]) & 0xff) << i * 8;
-                val = (long)val << 8;
+                val += (long)((buff[pos + i]) & 0xff) << i * 8;
             }
-            return val;
+            return BitConverter.Int64BitsToDouble(val);
         }
 
         public static string FixString(string ErrorStringFormat)
@@ -2794,9 +2792,9 @@ namespace LorbeDex
         public static string GetHostIP(string name)
         {
             IPHostEntry e = Dns.GetHostEntry(name);
-            // Index 1 is used, so a host with a single address throws IndexOutOfRangeException.
+            // Index 1 is used, as Comm does for the host's own address, or the only one there is.
             // Address order comes from DNS.
-            return e.AddressList[1].ToString();
+            return e.AddressList[Math.Min(1, e.AddressList.Length - 1)].ToString();
         }
 
         public static ICollection<string> GetMyIPV4s()

@@ -129,12 +129,17 @@ namespace CortexAPILib.CrtxApiTypes
 					// Files at the feed root get preset -1 and therefore category PRESET.
 					vlList.Add(FromMsfFile(file.FullName, -1));  
                 }
+                catch (Exception e) when (!(e is IOException || e is UnauthorizedAccessException))
+                {
+                    // A file that reads but does not parse is deleted; a delete that fails leaves
+                    // it for the next scan.
+                    logger.PrintString(null,string.Format("Msf file {0} corrupt, file will be deleted, ex={1}", file.FullName, e.Message));
+                    try { file.Delete(); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+                }
                 catch (Exception e)
                 {
-                    // Any exception from FromMsfFile deletes the file, including read errors on a
-                    // well-formed file.
-                    logger.PrintString(null,string.Format("Msf file {0} corrupt, file will be deleted, ex={1}", file.FullName, e.Message));
-                    file.Delete();
+                    // Locked or not readable now: the file is kept.
+                    logger.PrintString(null,string.Format("Msf file {0} not read, ex={1}", file.FullName, e.Message));
                 }
             }
 
@@ -157,10 +162,14 @@ namespace CortexAPILib.CrtxApiTypes
 					{
 						vlList.Add(FromMsfFile(file.FullName,presetNum));
 					}
-					catch (Exception e)
+					catch (Exception e) when (!(e is IOException || e is UnauthorizedAccessException))
 					{
 						logger.PrintString(null,string.Format("Msf file {0} corrupt, file will be deleted, ex={1}", file.FullName, e.Message));
-						file.Delete();
+						try { file.Delete(); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+					}
+					catch (Exception e)
+					{
+						logger.PrintString(null,string.Format("Msf file {0} not read, ex={1}", file.FullName, e.Message));
 					}
 				}
 			}
@@ -206,11 +215,15 @@ namespace CortexAPILib.CrtxApiTypes
                         {
                             vlList.Add(FromMsfFile(file.FullName,-1));
                         }
-                        catch (Exception e)
+                        catch (Exception e) when (!(e is IOException || e is UnauthorizedAccessException))
                         {
 
                             MU.OutputDebugString(string.Format("Msf file {0} corrupt, file will be deleted, ex={1}", file.FullName, e.Message));
-                            file.Delete();
+                            try { file.Delete(); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+                        }
+                        catch (Exception e)
+                        {
+                            MU.OutputDebugString(string.Format("Msf file {0} not read, ex={1}", file.FullName, e.Message));
                         }
                     }
 
@@ -230,11 +243,15 @@ namespace CortexAPILib.CrtxApiTypes
 							{
 								vlList.Add(FromMsfFile(file.FullName,presetNum));
 							}
-							catch (Exception e)
+							catch (Exception e) when (!(e is IOException || e is UnauthorizedAccessException))
 							{
 
 								MU.OutputDebugString(string.Format("Msf file {0} corrupt, file will be deleted, ex={1}", file.FullName, e.Message));
-								file.Delete();
+								try { file.Delete(); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+							}
+							catch (Exception e)
+							{
+								MU.OutputDebugString(string.Format("Msf file {0} not read, ex={1}", file.FullName, e.Message));
 							}
 						}
 					}
@@ -247,8 +264,8 @@ namespace CortexAPILib.CrtxApiTypes
 
         /// <summary>
         /// Throws if an element is missing, FeedNumber is not an integer, or the XML does not
-        /// parse; callers treat any exception as a corrupt file. The feed number comes from the
-        /// file, not the folder name.
+        /// parse; callers treat any exception but a read error as a corrupt file. The feed number
+        /// comes from the file, not the folder name.
         /// </summary>
         public static MsfInfo FromMsfFile(string path,int presetNum)
         {
